@@ -1,0 +1,7 @@
+namespace ZaltaVel.OSA.App.Helpers.App
+{
+    public class WfApi
+    {
+        
+    }
+}
