@@ -18,7 +18,7 @@ namespace ZaltaVel.OSA.App
         /// Stays at the enum's default value unless SCAN supplies a DuplexMode default.
         /// </summary>
         public DuplexMode DefaultDuplexMode;
-        public DuplexDirection DefaultDuplexScanDirection = DuplexDirection.Default;
+        public DuplexDirection DefaultDuplexScanDirection = DuplexDirection.None;
         public DuplexDirection[] SupportedDuplexScanDirection = Array.Empty<DuplexDirection>();
 
         public OsaDeviceCapabilities() { }
@@ -43,7 +43,7 @@ namespace ZaltaVel.OSA.App
         /// supported list.
         /// </summary>
         public bool IsValidDifferentDuplex(DuplexDirection direction)
-            =>  direction != DuplexDirection.Default
+            =>  direction != DuplexDirection.None
                 && direction != this.DefaultDuplexScanDirection
                 && SupportedDuplexScanDirection.Contains(direction);
 
@@ -52,7 +52,7 @@ namespace ZaltaVel.OSA.App
         /// known mode only has to differ from the default.
         /// </summary>
         public bool IsValidDifferentDuplex(DuplexMode mode)
-            => mode != DuplexMode.Unknown
+            => mode != DuplexMode.None
                 && mode != this.DefaultDuplexMode
                 && (mode == DuplexMode.Duplex && this.SupportsDoubleSidedScanning || mode != DuplexMode.Duplex);
 
@@ -83,7 +83,7 @@ namespace ZaltaVel.OSA.App
                 if (supportedDirectionText != null)
                     this.SupportedDuplexScanDirection = supportedDirectionText
                         .Select(x => ParseDuplexDirection(x))
-                        .Where(x => x != DuplexDirection.Default)
+                        .Where(x => x != DuplexDirection.None)
                         .ToArray();
             }
         }

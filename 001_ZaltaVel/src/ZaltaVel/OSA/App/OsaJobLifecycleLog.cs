@@ -182,10 +182,10 @@ namespace ZaltaVel.OSA.App
             string call,
             double callMs,
             bool success,
-            int? index = null,
-            int? count = null,
-            long? bytes = null,
-            string detail = null)
+            int? chunk = null,
+            int? totalChunks = null,
+            long? requestBytes = null,
+            string errorDetail = null)
         {
             // Returns before building anything, so the per-call cost is only paid when Everything
             // is enabled.
@@ -195,13 +195,13 @@ namespace ZaltaVel.OSA.App
             // success drives both the result text and the severity (Error on failure).
             e.Result = success ? "OK" : "FAIL";
             e.PhaseMs = callMs;
-            e.FileBytes = bytes;
-            e.Detail = detail ?? "";
+            e.FileBytes = requestBytes;
+            e.Detail = errorDetail ?? "";
             e.Add("call", call);
-            if (index.HasValue)
-                e.Add("index", index.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            if (count.HasValue)
-                e.Add("of", count.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            if (chunk.HasValue)
+                e.Add("index", chunk.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            if (totalChunks.HasValue)
+                e.Add("of", totalChunks.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
             Write(e, success ? LogSeverity.Info : LogSeverity.Error, LogVerbocity.Everything);
         }
 

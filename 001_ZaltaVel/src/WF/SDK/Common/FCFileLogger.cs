@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+
+namespace WF.SDK.Common
+{
+    /// <summary>
+    /// Appends one line per entry to folder/fileName. Every logger writing the same file shares
+    /// one lock, so lines from several threads or logger instances never interleave.
+    /// </summary>
+    public class FCFileLogger : FCBaseLogger
+    {
+        public const string MODNAME = "FCFileLogger";
+
+        private static readonly ConcurrentDictionary<string, object> _fileLocks = new ConcurrentDictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+        public string Name { get; }
+        public string Folder { get; }
+        public string FilePath { get; }
+
+        public FCFileLogger(string folder, string fileName, string name)
+        {
+            Folder = folder ?? "";
+            FilePath = Path.GetFullPath(Path.Combine(Folder, fileName));
+            Name = name;
+        }
+
+        protected object FileLock => _fileLocks.GetOrAdd(FilePath, _ => new object());
+
+        public override void Init()
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+            }
+            catch
+            {
+                //don't raise errors here
+            }
+        }
+
+        public override void WriteLine(FCLogMessage msg)
+        {
+            try
+            {
+                string line = ToLine(msg);
+                lock (FileLock)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+                    bool isNew = !File.Exists(FilePath) || new FileInfo(FilePath).Length == 0;
+                    string header = isNew ? Header(msg) : null;
+                    File.AppendAllText(FilePath, (header == null ? "" : header + Environment.NewLine) + line + Environment.NewLine);
+                }
+            }
+            catch
+            {
+                //don't raise errors here
+            }
+        }
+
+        /// <summary>The line written for one entry.</summary>
+        protected virtual string ToLine(FCLogMessage msg) => FormatLine(msg);
+
+        /// <summary>A first line for a new file, or null for none.</summary>
+        protected virtual string Header(FCLogMessage msg) => null;
+
+        public override void Dispose() { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZaltaVel.OSA.App
+{
+    /// <summary>
+    /// Base of the OSA property-name constant holders (OSAScan.PropName).
+    /// </summary>
+    public class CommonConst
+    {
+    }
+}
