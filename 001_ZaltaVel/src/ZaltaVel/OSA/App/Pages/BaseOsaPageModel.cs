@@ -71,7 +71,7 @@ namespace ZaltaVel.OSA.App.Pages
         }
 
         /// <summary>
-        /// Only errId travels in the redirect. The log message, defaulting to the error's
+        /// Only errorId travels in the redirect. The log message, defaulting to the error's
         /// Description, goes to the log alone.
         /// </summary>
         protected RedirectToPageResult RedirectError(OsaError error, string logMessage = null)
@@ -83,7 +83,7 @@ namespace ZaltaVel.OSA.App.Pages
 
             AppLog.WriteWarn("Redirecting Mfp to error page: " + logMessage, MODNAME);
 
-            return RedirectToPage("Error", new { errId = error.ErrId });
+            return RedirectToPage("Error", new { errorId = error.ErrId });
         }
 
         /// <summary>

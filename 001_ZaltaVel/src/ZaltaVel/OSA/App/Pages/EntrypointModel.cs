@@ -91,10 +91,10 @@ namespace ZaltaVel.OSA.App.Pages
 
          string jobElements = (string)formDict[jsonKeyForJobElements];
          // This marker in place of the JSON means the post came before initialization finished.
-         // Going back to the root restarts the flow instead of parsing it.
+         // Going back to the entry point restarts the flow instead of parsing it.
          if (jobElements == INITIALIZATION_IN_PROGRESS)
          {
-            return RedirectToPage("/");
+            return RedirectToPage("/Entrypoint");
          }
 
          // The device capabilities are refreshed from every posted payload before a job is chosen.

@@ -58,6 +58,7 @@ namespace ZaltaVel.OSA.App.Pages
          jobId = job.JobId;
 
          Job = job;
+         AllowTwoSidedScanning = Session.OsaDevice?.Capabilities?.SupportsDoubleSidedScanning ?? false;
          // The page starts from FaxParams.Default serialized as JSON, not from values stored on
          // the job.
          FaxParamsJson = JsonConvert.SerializeObject(FaxParams.Default);
