@@ -198,8 +198,8 @@ namespace ZaltaVel.Setup
             return RegPathExists(keyPath.Split(new char[] { '\\' }));
         }
         /// <summary>
-        /// Walks down from HKLM one segment at a time. Segment names must match exactly, case
-        /// included, because Contains uses the default string comparison.
+        /// Walks down from HKLM one segment at a time. Segment names are compared ignoring case, as
+        /// Windows does (Mono's registry returns them in lower case).
         /// </summary>
         private static bool RegPathExists(string[] keyPath)
         {
@@ -209,7 +209,7 @@ namespace ZaltaVel.Setup
             {
                 string nextKey = keyPath[i];
                     
-                if (!curKey.GetSubKeyNames().Contains(nextKey))
+                if (!curKey.GetSubKeyNames().Contains(nextKey, StringComparer.OrdinalIgnoreCase))
                     return false;
 
                 var prevKey = curKey;
@@ -245,7 +245,7 @@ namespace ZaltaVel.Setup
                 string nextKey = fullKeyPathElements[i];
 
                 RegistryKey regKey;
-                if (!curKey.GetSubKeyNames().Contains(nextKey))
+                if (!curKey.GetSubKeyNames().Contains(nextKey, StringComparer.OrdinalIgnoreCase))
                 {
                     regKey = curKey.CreateSubKey(nextKey, true);
                 }
@@ -301,12 +301,12 @@ namespace ZaltaVel.Setup
 
             try
             {
-                // This is the fallback when InstallUtc is absent: the current UTC time at minute
+                // This is the fallback when InstallUTC is absent: the current UTC time at minute
                 // precision, formatted and later parsed with the current culture.
                 string installUTC = DateTime.UtcNow.ToShortDateString() + " " + DateTime.UtcNow.ToShortTimeString();
                 try
                 {
-                    installUTC = d["InstallUtc"];
+                    installUTC = d["InstallUTC"];
                 }
                 catch
                 {

@@ -198,9 +198,9 @@ namespace ZaltaVel.Setup
                     var imagePath = RegistryHelper.ReadKey("ImagePath", @"SYSTEM\CurrentControlSet\Services\" + svc.ServiceName);
                     // ImagePath points at the service executable, so its folder is taken. If that
                     // folder is the first server folder, its parent is used as the install root.
-                    // The lowercased path matches only if SetupInfo.ServerFolders[0] is lowercase.
+                    // Both sides are lowercased, so the folder name matches in any case.
                     imagePath = System.IO.Path.GetDirectoryName(imagePath);
-                    if (imagePath.ToLower().EndsWith(SetupInfo.ServerFolders[0]))
+                    if (imagePath.ToLower().EndsWith(SetupInfo.ServerFolders[0].ToLower()))
                     {
                         imagePath = System.IO.Directory.GetParent(imagePath).FullName;
                     }

@@ -31,8 +31,8 @@ namespace ZaltaVel.Setup
         public List<Dependency> _redistributables = new List<Dependency>()
         {
             new Dependency(".NET 5 Runtime",
-                new DependencyPlatform(Platform.x64, "dotnet-runtime-5.0.17-win-x64.exe","/install /quiet /norestart /log \"{0}\""),
-                new DependencyPlatform(Platform.x86,"dotnet-runtime-5.0.17-win-x86.exe","/install /quiet /norestart /log \"{0}\"")
+                new DependencyPlatform(Platform.x64, "dotnet-runtime-5.0.17-win-x64.exe","/install /quiet /norestart /log \"{0}\"", true),
+                new DependencyPlatform(Platform.x86,"dotnet-runtime-5.0.17-win-x86.exe","/install /quiet /norestart /log \"{0}\"", true)
                         
                 )
            
