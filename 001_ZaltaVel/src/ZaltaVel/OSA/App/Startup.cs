@@ -92,7 +92,7 @@ namespace ZaltaVel.OSA.App
                 {
                     // The true flag makes this a permanent (301) redirect, which browsers may
                     // cache.
-                    context.Response.Redirect(newPath, true);
+                    context.Response.Redirect(newPath + context.Request.QueryString, true);
                     return; // Stop the pipeline and don't redirect anymore
                 }
 
