@@ -15,5 +15,16 @@ namespace ZaltaVel.Setup.Tests
 			Directory.CreateDirectory(path);
 			return path;
 		}
+
+		/// <summary>
+		/// Mono keeps its registry in files; the tests use a temporary store unless one is given.
+		/// </summary>
+		public static void UseTemporaryRegistry()
+		{
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH")))
+			{
+				Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", NewTempFolder());
+			}
+		}
 	}
 }
