@@ -47,8 +47,9 @@ namespace WF.SDK.Common
                 lock (FileLock)
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-                    bool isNew = !File.Exists(FilePath) || new FileInfo(FilePath).Length == 0;
-                    string header = isNew ? Header(msg) : null;
+                    // Only a logger with a header needs to know whether the file is new.
+                    string header = Header(msg);
+                    if (header != null && File.Exists(FilePath) && new FileInfo(FilePath).Length > 0) header = null;
                     File.AppendAllText(FilePath, (header == null ? "" : header + Environment.NewLine) + line + Environment.NewLine);
                 }
             }
