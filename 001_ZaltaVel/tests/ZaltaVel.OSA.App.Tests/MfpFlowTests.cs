@@ -198,9 +198,12 @@ namespace ZaltaVel.OSA.App.Tests
         [InlineData(true, MfpConfig.ShowContactState.Default, null, "archer", 0, 1, "5551110001")]
         [InlineData(true, MfpConfig.ShowContactState.Hide, MfpConfig.ShowContactState.Show, "", 0, 1, "5553330001")]
         [InlineData(true, MfpConfig.ShowContactState.Hide, null, "", 0, -1, "")]
+        [InlineData(true, MfpConfig.ShowContactState.Hide, MfpConfig.ShowContactState.Show, "", 0, 1, "5553330002", true)]
         public void ContactSearch_FollowsTheMfpConfig_AndPages(bool accountByDefault, MfpConfig.ShowContactState? account, MfpConfig.ShowContactState? user,
-            string search, int skip, int total, string numbers)
+            string search, int skip, int total, string numbers, bool plainUserByDefault = false)
         {
+            // A default user other than the configured login sees its own Private contacts.
+            if (plainUserByDefault) _config.DefaultUserId = WebTestHost.UserId;
             _config.DefaultShowAccountContacts = accountByDefault;
             if (account != null)
             {

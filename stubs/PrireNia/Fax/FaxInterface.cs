@@ -39,17 +39,21 @@ namespace WF.SDK.Fax
 
         /// <summary>
         /// Every contact the login may see: the account's Public ones, the Product ones of its
-        /// products, and its own Private ones.
+        /// products, and its own Private ones; an Admin (or SuperUser) account ACL sees every
+        /// login's Private ones.
         /// </summary>
         public static ApiResult<List<Contact>> GetContactList(string user, string pass)
         {
             return ServiceStore.Call(RestUrlTemplate, user, pass, (store, data, login) =>
             {
                 var productIds = new HashSet<Guid>(ServiceStore.ProductsOf(data, login).Select(i => i.Id));
+                var ownerIds = ServiceStore.HasAccountAcl(data, login, UserRoleLevel.Admin)
+                    ? new HashSet<Guid>(data.Logins.Where(i => i != null).Select(i => i.Id))
+                    : new HashSet<Guid>() { login.Id };
                 var contacts = data.Contacts.Where(i => i != null && i.OwnerId.HasValue
                     && ((i.Type == ContactVisibility.Public && i.OwnerId.Value == data.Account.AccountId)
                         || (i.Type == ContactVisibility.Product && productIds.Contains(i.OwnerId.Value))
-                        || (i.Type == ContactVisibility.Private && i.OwnerId.Value == login.Id)))
+                        || (i.Type == ContactVisibility.Private && ownerIds.Contains(i.OwnerId.Value))))
                     .ToList();
                 return new ApiResult<List<Contact>>(true, "", contacts);
             });
