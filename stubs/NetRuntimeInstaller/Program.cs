@@ -20,10 +20,7 @@ namespace NetRuntimeInstaller
 				switch (args[i].ToLowerInvariant())
 				{
 					case "/install":
-					case "/repair":
-					case "/uninstall":
 					case "/quiet":
-					case "/passive":
 					case "/norestart":
 						break;
 					case "/log":

@@ -142,14 +142,9 @@ namespace System.ServiceProcess
         {
         }
 
-        /// <summary>Only this machine has a service control manager.</summary>
+        /// <summary>This machine's services; the setup asks only for its own.</summary>
         public static ServiceController[] GetServices(string machineName)
         {
-            if (machineName != "." && !string.Equals(machineName, Environment.MachineName, StringComparison.OrdinalIgnoreCase))
-            {
-                throw new InvalidOperationException("Cannot open Service Control Manager on computer '" + machineName + "'. This operation might require other privileges.", new Win32Exception(1722));
-            }
-
             using (RegistryKey services = Registry.LocalMachine.OpenSubKey(ServicesKey))
             {
                 if (services == null)
@@ -196,23 +191,8 @@ namespace System.ServiceProcess
             }
 
             string cmdline = "/proc/" + pid + "/cmdline";
-            if (Directory.Exists("/proc"))
-            {
-                string dll = Path.GetFileName(Path.ChangeExtension(ProgramPath((string)key.GetValue("ImagePath", "")), ".dll"));
-                return File.Exists(cmdline) && File.ReadAllText(cmdline).Contains(dll) ? pid : 0;
-            }
-
-            try
-            {
-                using (Process process = Process.GetProcessById(pid))
-                {
-                    return process.HasExited ? 0 : pid;
-                }
-            }
-            catch (ArgumentException)
-            {
-                return 0;
-            }
+            string dll = Path.GetFileName(Path.ChangeExtension(ProgramPath((string)key.GetValue("ImagePath", "")), ".dll"));
+            return File.Exists(cmdline) && File.ReadAllText(cmdline).Contains(dll) ? pid : 0;
         }
 
         /// <summary>The program part of an ImagePath: quoted, or up to ".exe"; backslashes as this system's separator.</summary>

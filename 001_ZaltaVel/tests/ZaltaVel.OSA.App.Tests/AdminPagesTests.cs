@@ -21,8 +21,8 @@ using Xunit;
 namespace ZaltaVel.OSA.App.Tests
 {
     /// <summary>
-    /// Issue 5: the admin pages and their config endpoints, through the app's pipeline as a browser
-    /// uses them (GET the page for the antiforgery token and cookie, then POST the form).
+    /// The admin configuration job: the admin pages and their config endpoints, through the app's
+    /// pipeline as a browser uses them (GET the page for the antiforgery token and cookie, then POST the form).
     /// </summary>
     [Collection(WebTestHost.Collection)]
     public class AdminPagesTests : IDisposable

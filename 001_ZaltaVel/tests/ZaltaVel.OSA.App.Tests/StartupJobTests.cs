@@ -12,8 +12,8 @@ using ZaltaVel.OSA.App.Helpers;
 namespace ZaltaVel.OSA.App.Tests
 {
     /// <summary>
-    /// Issue 2: the service starts (Program.Init as Main joins it: config, login, BulkLoader,
-    /// contact cache, log file) and the rules that start rests on.
+    /// The web app's start job: the service starts (Program.Init as Main joins it: config, login,
+    /// BulkLoader, contact cache, log file) and the rules that start rests on.
     /// </summary>
     [Collection(WebTestHost.Collection)]
     public class StartupJobTests

@@ -8,26 +8,7 @@ namespace ZaltaVel.Setup.Tests
 {
 	public class DiscoveryHelperTests
 	{
-		/// <summary>
-		/// Discovery lists the Windows services; where the host has no service control manager
-		/// (Mono's ServiceController throws NotImplementedException), the test is skipped.
-		/// </summary>
-		public sealed class ServiceListingFactAttribute : FactAttribute
-		{
-			public ServiceListingFactAttribute()
-			{
-				try
-				{
-					SvcHelper.FindAllServices(SetupInfo.CFT_SERVICE_BASE_NAME).ForEach(i => i.Dispose());
-				}
-				catch (NotImplementedException)
-				{
-					Skip = "This host has no service control manager to list services.";
-				}
-			}
-		}
-
-		[ServiceListingFact]
+		[Fact]
 		public void Create_ReadsTheServiceVersionOfADeployedFolder()
 		{
 			var basePath = TestFolders.NewTempFolder();

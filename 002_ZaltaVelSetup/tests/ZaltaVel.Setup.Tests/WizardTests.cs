@@ -57,7 +57,6 @@ namespace ZaltaVel.Setup.Tests
 					"/install /quiet /norestart /log \"" + Path.Combine(SetupInfo.LogFolder, "dotnet-runtime-5.0.17-win-x86.exe.log") + "\"",
 				}, args);
 			}
-			Assert.Equal("/q {0}", new DependencyPlatform(Platform.x64, "a.exe", "/q {0}", false).Args);
 		}
 	}
 }

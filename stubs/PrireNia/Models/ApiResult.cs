@@ -10,10 +10,6 @@ namespace WF.SDK.Models
         public string ErrorString { get; set; }
         public T Result { get; set; }
 
-        public ApiResult()
-        {
-        }
-
         public ApiResult(bool success, string errorString, T result)
         {
             Success = success;

@@ -51,8 +51,7 @@ namespace WF.SDK.Common
     public static class DisplayWrapper<T> where T : struct, Enum
     {
         /// <summary>
-        /// The member whose DisplayName matches displayName (ignoring case). When none does it
-        /// throws if throwOnNotFound, else returns default(T).
+        /// The member whose DisplayName matches displayName (ignoring case), else default(T).
         /// </summary>
         public static T DisplayNameToEnumValue(string displayName, bool throwOnNotFound)
         {
@@ -63,11 +62,6 @@ namespace WF.SDK.Common
                 {
                     return (T)field.GetValue(null);
                 }
-            }
-
-            if (throwOnNotFound)
-            {
-                throw new ArgumentException($"'{displayName}' is not a display name of {typeof(T).Name}.", nameof(displayName));
             }
             return default(T);
         }

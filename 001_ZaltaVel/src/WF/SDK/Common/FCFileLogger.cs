@@ -14,15 +14,11 @@ namespace WF.SDK.Common
 
         private static readonly ConcurrentDictionary<string, object> _fileLocks = new ConcurrentDictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
-        public string Name { get; }
-        public string Folder { get; }
         public string FilePath { get; }
 
         public FCFileLogger(string folder, string fileName, string name)
         {
-            Folder = folder ?? "";
-            FilePath = Path.GetFullPath(Path.Combine(Folder, fileName));
-            Name = name;
+            FilePath = Path.GetFullPath(Path.Combine(folder ?? "", fileName));
         }
 
         protected object FileLock => _fileLocks.GetOrAdd(FilePath, _ => new object());

@@ -18,7 +18,7 @@ namespace WF.SDK.Common
                 if (string.IsNullOrEmpty(path) || !File.Exists(path)) return defaultValue;
 
                 var serializer = new XmlSerializer(typeof(T), extraTypes ?? Type.EmptyTypes);
-                using (var reader = XmlReader.Create(path, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                using (var reader = File.OpenRead(path))
                 {
                     var obj = serializer.Deserialize(reader);
                     return obj == null ? defaultValue : (T)obj;
