@@ -22,7 +22,8 @@ namespace ZaltaVel.OSA.App.Tests
 {
     /// <summary>
     /// The admin configuration job: the admin pages and their config endpoints, through the app's
-    /// pipeline as a browser uses them (GET the page for the antiforgery token and cookie, then POST the form).
+    /// pipeline as a browser uses them (GET the page for the antiforgery token and cookie, then
+    /// POST the form).
     /// </summary>
     [Collection(WebTestHost.Collection)]
     public class AdminPagesTests : IDisposable

@@ -14,7 +14,7 @@ using Xunit;
 namespace ZaltaVel.OSA.App.Tests
 {
     /// <summary>
-    /// The scan-to-fax job: the MFP panel pages and the scan-to-fax flow, played as the panel browser and the
+    /// The scan-to-fax job: the MFP panel pages and the flow, played as the panel browser and the
     /// MFP's scan sender would, through the app's HTTP pipeline. The licence server always refuses,
     /// so these tests pass the check themselves (AppApi.Licensed).
     /// </summary>
