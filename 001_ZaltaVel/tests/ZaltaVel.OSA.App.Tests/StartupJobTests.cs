@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using WF.SDK.Common;
 using WF.SDK.Models;
 using Xunit;
 using ZaltaVel.OSA.App.Cache;
@@ -131,6 +132,17 @@ namespace ZaltaVel.OSA.App.Tests
             var line = _host.LogText().Split('\n').Last(l => l.Contains("job=" + job.JobId));
             Assert.Matches(@"\[OsaLifecycle\] .*OSA-LIFECYCLE ts=\S+ phase=API event=CALL job=" + job.JobId +
                            @" status=UNSUBMITTED phaseMs=12\.5 totalMs=\S+ bytes=100 result=FAIL call=SendFax index=2 of=3 detail=""no line""", line);
+        }
+
+        [Fact]
+        public void LogMessage_XmlLineReadsBack_AndCsvRowDoublesQuotes()
+        {
+            var msg = new FCLogMessage("List<string> failed: a & b", "Mod<1>", LogSeverity.Error, "u", "h", "p");
+            var back = FCLogMessage.Parse(msg.ToXMLString());
+            Assert.Equal((msg.Message, msg.ModuleName, LogSeverity.Error), (back.Message, back.ModuleName, back.Severity));
+
+            var row = new FCLogMessage("say \"hi\"", "M", LogSeverity.Error, "u", "h", "p").ToDelimitedRowString();
+            Assert.EndsWith(",\"say \"\"hi\"\"\",\"Error\",\"h\",\"p\",\"M\",\"u\"", row);
         }
     }
 }

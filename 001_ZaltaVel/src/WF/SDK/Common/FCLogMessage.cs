@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Xml;
 using ZaltaVel.OSA.App;
 
@@ -107,12 +108,12 @@ namespace WF.SDK.Common
 			// Element names and order must stay in step with Parse.
 			string lineFmt	= "<WfT><Msg>{0}</Msg><Sev>{1}</Sev><HN>{2}</HN><PN>{3}</PN><MN>{4}</MN><U>{5}</U></WfT>";
 			string line		= string.Format(lineFmt,
-				Message,
+				SecurityElement.Escape(Message),
 				Severity.ToString(),
-				MachineName,
-				ProcessName,
-				ModuleName,
-				UserName
+				SecurityElement.Escape(MachineName),
+				SecurityElement.Escape(ProcessName),
+				SecurityElement.Escape(ModuleName),
+				SecurityElement.Escape(UserName)
 			);
 
 			return line;
@@ -159,14 +160,15 @@ namespace WF.SDK.Common
         }
 
 		/// <summary>
-		/// A null or empty escape returns the item as it is.
+		/// A null or empty escape returns the item as it is. Otherwise an escape inside the item is
+		/// doubled, as CSV does with quotes.
 		/// </summary>
 		private string AddEscape(string item, string escape=null) {
 			
 			if (string.IsNullOrEmpty(escape)) {
 				return item;
 			} else {
-				return escape + item + escape;
+				return escape + item?.Replace(escape, escape + escape) + escape;
 			}
 			
 		}

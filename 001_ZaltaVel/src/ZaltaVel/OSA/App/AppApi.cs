@@ -334,7 +334,8 @@ namespace ZaltaVel.OSA.App
 
         /// <summary>
         /// Runs on the background thread that InitThreaded starts. A failure in the licence check
-        /// or the load is logged and rethrown. A contact cache failure is logged only.
+        /// or the load is logged and clears InitStarted, so a later RefreshCache starts the init
+        /// again. A contact cache failure is logged only.
         /// </summary>
         private static void InitThreadedWork()
         {
@@ -348,7 +349,8 @@ namespace ZaltaVel.OSA.App
                 AppLog.WriteError(
                     $"AppApi.InitThreadedWork() failed to license check and load users/products. Error: {ex}",
                     MODNAME);
-                throw;
+                InitStarted = false;
+                return;
             }
 
             try

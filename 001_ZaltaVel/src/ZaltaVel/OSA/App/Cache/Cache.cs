@@ -24,10 +24,12 @@ namespace ZaltaVel.OSA.App.Cache
             if (AppApi.Account == null)
                 throw new Exception("No configuration loaded.  ");
 
+            // Taken once, so a result built from the old contacts goes into the search cache that
+            // UpdateCache drops, never into the fresh one.
+            var searchCache = _searchCache;
             var searchKey = new SearchCacheKey(options.SessionId, options.UserId, options.ProductId, options.SearchText, options.VisibilityOptions);
-            if (_searchCache.ContainsKey(searchKey))
+            if (searchCache.TryGetValue(searchKey, out var aList))
             {
-                var aList = _searchCache[searchKey];
                 var pagedResults = aList.Skip(options.SkipFirstCount).Take(options.ResultCountLimit).ToList();
                 var x = new ContactSearchResult(aList.Count, pagedResults);
                 return x;
@@ -63,9 +65,9 @@ namespace ZaltaVel.OSA.App.Cache
 
             // Rebuilt here so ExpiresUTC reflects the hour the result is stored.
             searchKey = new SearchCacheKey(options.SessionId, options.UserId, options.ProductId, options.SearchText, options.VisibilityOptions);
-            if (_searchCache.ContainsKey(searchKey))
+            if (searchCache.ContainsKey(searchKey))
                 AppLog.WriteWarn("A search key already exist.", nameof(ContactCache), string.Empty, LogSeverity.Warning, LogVerbocity.Quiet);
-            _searchCache[searchKey] = result;
+            searchCache[searchKey] = result;
 
             var paged = result.Skip(options.SkipFirstCount).Take(options.ResultCountLimit).ToList();
             var y = new ContactSearchResult(result.Count, paged);

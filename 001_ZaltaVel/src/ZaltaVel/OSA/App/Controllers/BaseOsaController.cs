@@ -67,7 +67,7 @@ public class BaseOsaController : ControllerBase
     public async Task<Result<T>> DeserializeRequestJsonAsync<T>(HttpRequest request)
     {
         var complex = await this.ReadRequestJsonAsync<T>(request);
-        if (complex.Exception != null) return new Result<T>(complex.Exception, complex.FailureDetail);
+        if (!complex.Success) return new Result<T>(complex.Exception ?? new InvalidDataException(complex.FailureDetail), complex.FailureDetail);
         return new Result<T>(complex.Value, complex.FailureDetail);
     }
 

@@ -65,6 +65,12 @@ namespace ZaltaVel.OSA.App.Controllers
 					AppLog.WriteLine("No matching job was found matching jobId: " + jobId.ToString(), MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
 					return;
 				}
+				// As in Post, a terminal job never accepts parameters.
+				if (job.Finished || job.UploadClaimed)
+				{
+					AppLog.WriteLine("The job is no longer accepting parameters. JobId: " + jobId, MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
+					return;
+				}
 				if (request.Query.ContainsKey("email"))
 				{
 					job.FeedbackEmail = request.Query["email"];

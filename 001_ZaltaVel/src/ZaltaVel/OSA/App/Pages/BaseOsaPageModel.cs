@@ -57,7 +57,7 @@ namespace ZaltaVel.OSA.App.Pages
             {
                 ret = id;
             }
-            else
+            else if (string.IsNullOrEmpty(id) == false)
             {
                 ret += ", " + id;
             }

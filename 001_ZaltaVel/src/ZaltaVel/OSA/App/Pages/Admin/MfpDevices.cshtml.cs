@@ -207,7 +207,7 @@ namespace ZaltaVel.OSA.App.Pages.Admin
         {
             _mfpDevice = null;
 
-            if (form == null || form.Count == 0 || !form.ContainsKey("MfpSerialNumber") || 
+            if (form == null || form.Count == 0 || !form.ContainsKey("MfpSerialNumber") || string.IsNullOrEmpty(form["MfpSerialNumber"]) ||
                 !form.ContainsKey("DefaultUser") || !form.ContainsKey("DefaultProduct"))
                 return "Missing Required Fields";
 
