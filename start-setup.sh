@@ -14,10 +14,10 @@ exe=002_ZaltaVelSetup/src/bin/Debug/net48/ZaltaVel.Setup.exe
 # Windows always has the Winlogon key that the setup's admin check opens; Mono's registry does not.
 csharp stubs/WindowsRegistry/CreateWinlogonKey.cs </dev/null
 
-# Windows host stand-ins (stubs/ServiceControlManager, Cmd, AccountManagement): the setup runs sc.exe
-# through the cmd.exe on the PATH, in C:\Windows\System32, which Mono takes as a folder below the
-# current one (so the setup runs in its bin folder); local accounts come from the accounts file.
-export PATH="$PWD/stubs/Cmd/bin:$PATH" LOCAL_ACCOUNTS_FILE="$PWD/stubs/AccountManagement/accounts.txt"
+# Windows host stand-ins (stubs/ServiceControlManager, Sc, AccountManagement): the setup runs the sc.exe
+# on the PATH, in C:\Windows\System32, which Mono takes as a folder below the current one (so the
+# setup runs in its bin folder); local accounts come from the accounts file.
+export PATH="$PWD/stubs/Sc/bin:$PATH" LOCAL_ACCOUNTS_FILE="$PWD/stubs/AccountManagement/accounts.txt"
 cd "$(dirname "$exe")" && exe="$PWD/$(basename "$exe")" && mkdir -p "C:/Windows/System32"
 command -v xdg-open >/dev/null || echo "start-setup.sh: Open In Browser needs Debian's xdg-utils." >&2
 

@@ -148,13 +148,13 @@ namespace ZaltaVel.Setup {
 		private static string GetAssemblyResourceName(ResolveEventArgs args) {
 			string assemblyDll = GetAssemblyNameDll(args);
 			// A .dll resource is preferred; an .exe is tried only when no .dll name matches. The
-			// first match wins.
-			var resource = EmbeddedLibraries.Where(lib => lib.EndsWith(assemblyDll)).FirstOrDefault();
+			// first match wins. The name must follow a dot, so "Bar.dll" does not match "Foo.Bar.dll".
+			var resource = EmbeddedLibraries.Where(lib => lib.EndsWith("." + assemblyDll)).FirstOrDefault();
 			if (!String.IsNullOrEmpty(resource)) {
 				return resource;
 			}
 			string assemblyExe = GetAssemblyNameExe(args);
-			resource = EmbeddedLibraries.Where(lib => lib.EndsWith(assemblyExe)).FirstOrDefault();
+			resource = EmbeddedLibraries.Where(lib => lib.EndsWith("." + assemblyExe)).FirstOrDefault();
 			if (!String.IsNullOrEmpty(resource)) {
 				return resource;
 			}

@@ -66,7 +66,7 @@ namespace ZaltaVel.Setup
         {
 
             DeleteAllRegistryInstalls();
-            var key = GetOrCreateKey(REGISTRY_ZALTAVEL_INSTALL_PATH);
+            GetOrCreateKey(REGISTRY_ZALTAVEL_INSTALL_PATH).Dispose();
 
             allRegistryInstalls = allRegistryInstalls.Where(i => i.IsValidBasePath).ToList();
             // Sorting before the duplicate filter makes the filter keep the newest record for each
@@ -95,7 +95,7 @@ namespace ZaltaVel.Setup
                 pth.AddRange(REGISTRY_ZALTAVEL_INSTALL_PATH);
                 pth.Add(num);
 
-                var subKey = GetOrCreateKey(pth.ToArray());
+                using (var subKey = GetOrCreateKey(pth.ToArray()))
                 allRegistryInstalls[row].GetKeyValuePairs()
                     .ToList().ForEach(j =>
                         {
@@ -188,8 +188,7 @@ namespace ZaltaVel.Setup
             if (!RegPathExists(keyPath))
                 return null;
 
-            var key = GetOrCreateKey(keyPath);
-
+            using (var key = GetOrCreateKey(keyPath))
             return (string)key.GetValue(keyValue, string.Empty);
 
         }
@@ -210,7 +209,11 @@ namespace ZaltaVel.Setup
                 string nextKey = keyPath[i];
                     
                 if (!curKey.GetSubKeyNames().Contains(nextKey, StringComparer.OrdinalIgnoreCase))
+                {
+                    // An intermediate key opened on the way down is not left open.
+                    if (curKey != Registry.LocalMachine) curKey.Dispose();
                     return false;
+                }
 
                 var prevKey = curKey;
                 curKey = curKey.OpenSubKey(nextKey);

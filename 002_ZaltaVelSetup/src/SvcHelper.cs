@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceProcess;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Management;
 
@@ -82,8 +83,9 @@ namespace ZaltaVel.Setup
         }
 
         /// <summary>
-        /// Every value is wrapped in double quotes on one sc.exe command line, so any value that
-        /// contains a quote is rejected before anything runs. The service is created with start=
+        /// Every value is passed to sc.exe as one quoted argument, so any value that contains a
+        /// quote is rejected before anything runs. The executable path is stored in quotes, so a
+        /// path with spaces stays one program. The service is created with start=
         /// auto. Success is recognised only by "createservice success" in sc output. Any other
         /// output is returned as a failed result that carries that text.
         /// </summary>
@@ -102,19 +104,18 @@ namespace ZaltaVel.Setup
                 hostname  = @"\\" + hostname.Replace("\\", "");
 
                 // sc.exe needs a space after each "option=", so keep the "binPath= " spacing.
-                cmd = @"C:\Windows\system32\sc.exe  " + "\"" + hostname + "\"" +
-                    "  create  " + "\"" + serviceName + "\"" +
-                    "  binPath= \"" + executablePath + "\"" +
-                    "  obj= \"" + userName + "\"  password= " + "\"" + password + "\"" +
-                    "  DisplayName= \"" + displayName + "\"  start= auto";
+                cmd = QuoteArgument(hostname) +
+                    "  create  " + QuoteArgument(serviceName) +
+                    "  binPath= " + QuoteArgument("\"" + executablePath + "\"") +
+                    "  obj= " + QuoteArgument(userName) + "  password= " + QuoteArgument(password) +
+                    "  DisplayName= " + QuoteArgument(displayName) + "  start= auto";
             }
             else
             {
-                cmd = @"C:\Windows\system32\sc.exe  " +
-                "create  " + "\"" + serviceName + "\"" +
-                "  binPath= \"" + executablePath + "\"" +
-                "  obj= \"" + userName + "\"  password= " + "\"" + password + "\"" +
-                "  DisplayName= \"" + displayName + "\"  start= auto";
+                cmd = "create  " + QuoteArgument(serviceName) +
+                "  binPath= " + QuoteArgument("\"" + executablePath + "\"") +
+                "  obj= " + QuoteArgument(userName) + "  password= " + QuoteArgument(password) +
+                "  DisplayName= " + QuoteArgument(displayName) + "  start= auto";
             }
 
             try
@@ -160,14 +161,13 @@ namespace ZaltaVel.Setup
                 
                 hostname = @"\\" + hostname.Replace("\\", "");
 
-                cmd = @"C:\Windows\system32\sc.exe  " + "\"" + hostname + "\"" +
-                    "  delete " + "\"" + serviceName + "\" ";
+                cmd = QuoteArgument(hostname) +
+                    "  delete " + QuoteArgument(serviceName);
             }
             else
             {
                 //sc delete "snort"
-                cmd = @"C:\Windows\system32\sc.exe  " +
-                    "delete "  + "\"" + serviceName + "\" ";
+                cmd = "delete " + QuoteArgument(serviceName);
             }
 
 
@@ -197,6 +197,16 @@ namespace ZaltaVel.Setup
         private static bool ContainsQuote(params string[] values)
         {
             return values.Any(v => v != null && v.Contains("\""));
+        }
+
+        /// <summary>
+        /// One value as a quoted argument of a Windows command line: a quote in it becomes \" and
+        /// the backslashes before a quote or the end are doubled, so the program reads the value
+        /// back as it is. A null value is an empty argument.
+        /// </summary>
+        private static string QuoteArgument(string value)
+        {
+            return "\"" + Regex.Replace(value ?? "", @"(\\*)(""|$)", m => m.Groups[1].Value + m.Groups[1].Value + (m.Groups[2].Length > 0 ? "\\\"" : "")) + "\"";
         }
 
         /// <summary>
@@ -262,8 +272,8 @@ namespace ZaltaVel.Setup
 
 
         /// <summary>
-        /// Runs the command through cmd.exe and returns only its standard output. It blocks until
-        /// that output is closed.
+        /// Runs sc.exe with the given arguments, no shell between, and returns only its standard
+        /// output. It blocks until that output is closed.
         /// </summary>
         private static string RunCommandAsAdmin(string command)
         {
@@ -276,8 +286,8 @@ namespace ZaltaVel.Setup
                 startInfo.RedirectStandardOutput = true;
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 startInfo.WorkingDirectory = @"C:\Windows\System32";
-                startInfo.FileName = "cmd.exe";
-                startInfo.Arguments = @"/user:Administrator " + "\"" + "cmd /C " + command + "\"";
+                startInfo.FileName = Path.Combine(Environment.SystemDirectory, "sc.exe");
+                startInfo.Arguments = command;
 
                 Process processTemp = new Process();
                 processTemp.StartInfo = startInfo;
@@ -472,6 +482,8 @@ namespace ZaltaVel.Setup
 
                     }
                 }
+                // Only the returned processes stay with the caller.
+                processes.Except(result).ToList().ForEach(i => i.Dispose());
             }
             catch (Exception ex)
             {

@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.ServiceProcess;
 using ZaltaVel.Setup;
@@ -416,12 +417,12 @@ namespace ZaltaVel.Setup
         private bool DeployUpgradeMSSqlDbSchema()
         {
             // The ToList after the version filter compares every file before any script runs, so
-            // each is checked against the pre-upgrade version. Files then run in text order of
-            // their lowercased paths, not numeric order: "10.0.sql" sorts before "9.0.sql".
+            // each is checked against the pre-upgrade version. Files then run in version order:
+            // "9.0.sql" before "10.0.sql".
             var files = Directory.GetFiles(Path.Combine(SetupInfo.ExtractFolder, "Db")).ToList()
                 .Where(i => Path.GetExtension(i).ToLower() == ".sql").ToList()
                 .Where(i => IsOverCurrentDbVersionMsSQL(Path.GetFileName(i))).ToList()
-                .Select(i => i.ToLower()).OrderBy(i => i).ToList();
+                .Select(i => i.ToLower()).OrderBy(ScriptVersion).ToList();
 
             bkworker.ReportProgress(30, "Sql Create Script found.  Loading.");
 
@@ -437,11 +438,11 @@ namespace ZaltaVel.Setup
 
         private bool DeployNewMSSqlDbSchema()
         {
-            // Runs every .sql file in the Db folder regardless of version, in the same text order
-            // as the upgrade.
+            // Runs every .sql file in the Db folder regardless of version, in the same version
+            // order as the upgrade.
             var files = Directory.GetFiles(Path.Combine(SetupInfo.ExtractFolder, "Db")).ToList()
                 .Where(i => Path.GetExtension(i).ToLower() == ".sql").ToList()
-                .Select(i => i.ToLower()).OrderBy(i => i).ToList();
+                .Select(i => i.ToLower()).OrderBy(ScriptVersion).ToList();
 
             bkworker.ReportProgress(30, "Sql Create Script found.  Loading.");
 
@@ -467,10 +468,9 @@ namespace ZaltaVel.Setup
             {
                 string content = File.ReadAllText(file);
                 var splitColumn = "GO";
-                // Splits on every occurrence of the uppercase text "GO", not only on separator
-                // lines, so the text must not appear anywhere else in a script. Lowercase "go"
-                // does not split.
-                script = content.Split(new List<string>() { splitColumn }.ToArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
+                // Splits only on separator lines that hold the uppercase "GO" alone, so the text
+                // may appear inside a statement. Lowercase "go" does not split.
+                script = Regex.Split(content, @"^\s*" + splitColumn + @"\s*$", RegexOptions.Multiline).ToList();
 
                 // These SET lines are removed from each batch before it is sent, so they never
                 // run.
@@ -520,6 +520,16 @@ namespace ZaltaVel.Setup
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// The version key of a script "Major.Minor.sql", as IsOverCurrentDbVersionMsSQL computes
+        /// it, so scripts run in version order.
+        /// </summary>
+        private static int ScriptVersion(string file)
+        {
+            var split = Path.GetFileNameWithoutExtension(file).Split('.');
+            return int.Parse(split[0]) * 10000 + int.Parse(split[1]);
         }
 
         private bool IsOverCurrentDbVersionMsSQL(string fileName)

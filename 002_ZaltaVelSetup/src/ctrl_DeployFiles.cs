@@ -102,8 +102,9 @@ namespace ZaltaVel.Setup
         }
 
         /// <summary>
-        /// Runs on the worker thread. Results starting with "Canceled" or "Stopping" are matched by
-        /// exact text in bkworker_RunWorkerCompleted, so keep these strings in step. An exception
+        /// Runs on the worker thread. Results starting with "Canceled", "Stopping", "Unzip failed" or
+        /// "Check directory failed" are matched by exact text in bkworker_RunWorkerCompleted, so
+        /// keep these strings in step. An exception
         /// that escapes here, such as one from GetBinariesFileCount, arrives there as e.Error and
         /// opens the fatal error step.
         /// </summary>
@@ -125,7 +126,7 @@ namespace ZaltaVel.Setup
                 bkworker.ReportProgress(progress, "Deleting temp folder: " + SetupInfo.ExtractFolder);
             }
 
-            if (e.Cancel)
+            if (bkworker.CancellationPending)
             {
                 e.Result = "Canceled";
                 return;
@@ -144,7 +145,7 @@ namespace ZaltaVel.Setup
             progress = 5;
             bkworker.ReportProgress(progress, "Unzip completed");
 
-            if (e.Cancel)
+            if (bkworker.CancellationPending)
             {
                 e.Result = "Canceled";
                 return;
@@ -184,7 +185,7 @@ namespace ZaltaVel.Setup
                 return;
             }
 
-            if (e.Cancel)
+            if (bkworker.CancellationPending)
             {
                 e.Result = "Canceled";
                 return;
@@ -193,7 +194,7 @@ namespace ZaltaVel.Setup
             var totalFileCount = GetBinariesFileCount(folderNames);
             bkworker.ReportProgress(progress, string.Format("We will copy {0:N0} files", totalFileCount));
 
-            if (e.Cancel)
+            if (bkworker.CancellationPending)
             {
                 e.Result = "Canceled";
                 return;
@@ -203,7 +204,7 @@ namespace ZaltaVel.Setup
             CopySetupProgram("Setup");
             CopyBinaryFile(folderNames, totalFileCount);
 
-            if (e.Cancel)
+            if (bkworker.CancellationPending)
             {
                 e.Result = "Canceled";
                 return;
@@ -215,7 +216,7 @@ namespace ZaltaVel.Setup
             AdminConfigFix(folderNames);
             bkworker.ReportProgress(97, "Config copy complete!");
 
-            if (e.Cancel)
+            if (bkworker.CancellationPending)
             {
                 e.Result = "Canceled";
                 return;
@@ -223,7 +224,7 @@ namespace ZaltaVel.Setup
 
             //Add permissions
             UpdateFilePermissions(folderNames);
-            if (e.Cancel)
+            if (bkworker.CancellationPending)
             {
                 e.Result = "Canceled";
                 return;
@@ -580,9 +581,9 @@ namespace ZaltaVel.Setup
                     txtStatus.AppendText(strResult + Environment.NewLine);
                     AppHelper.SetStatusText(e.Result.ToString());
 
-                    // After a cancel or a refusal, Start is enabled again so the user can retry
-                    // once the cause is cleared.
-                    if (strResult == "Canceled" || strResult.StartsWith("Stopping"))
+                    // After a cancel, a refusal or a failure, Start is enabled again so the user can
+                    // retry once the cause is cleared.
+                    if (strResult == "Canceled" || strResult.StartsWith("Stopping") || strResult.StartsWith("Unzip failed") || strResult.StartsWith("Check directory failed"))
                     {
                         _hasCopied = false;
                         cmdStart.Enabled = true;

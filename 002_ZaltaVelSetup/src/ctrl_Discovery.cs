@@ -198,7 +198,9 @@ namespace ZaltaVel.Setup
                     var imagePath = RegistryHelper.ReadKey("ImagePath", @"SYSTEM\CurrentControlSet\Services\" + svc.ServiceName);
                     // ImagePath points at the service executable, so its folder is taken. If that
                     // folder is the first server folder, its parent is used as the install root.
-                    // Both sides are lowercased, so the folder name matches in any case.
+                    // Both sides are lowercased, so the folder name matches in any case. A quoted
+                    // program path is read up to its closing quote, leaving any arguments out.
+                    if (imagePath.StartsWith("\"")) imagePath = imagePath.Split('"')[1];
                     imagePath = System.IO.Path.GetDirectoryName(imagePath);
                     if (imagePath.ToLower().EndsWith(SetupInfo.ServerFolders[0].ToLower()))
                     {
@@ -212,6 +214,7 @@ namespace ZaltaVel.Setup
                 {
                 }
             }
+            services.ForEach(i => i.Dispose());
 
             return installPaths;
         }

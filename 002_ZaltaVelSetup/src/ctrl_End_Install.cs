@@ -123,7 +123,7 @@ namespace ZaltaVel.Setup
                 
             }
             catch
-            { }
+            { throw; }
         }
 
         private void cmdOpenAdmin_Click(object sender, EventArgs e)

@@ -34,6 +34,7 @@ namespace ZaltaVel.Setup
             if (_initCalled)
                 return;
 
+            _initCalled = true;
             _dbInstallType = SetupInfo.DbInstallType;
 
             if (_dbInstallType == DbInstallType.Sql_New)
@@ -62,15 +63,17 @@ namespace ZaltaVel.Setup
             {
                 //load from SetupInfo if available
                 _builder.ConnectionString = SetupInfo.ConnStr;
+                // Read from a copy, since each assignment rebuilds _builder from the controls.
+                var saved = new SqlConnectionStringBuilder(SetupInfo.ConnStr);
 
-                txtServerName.Text = _builder.DataSource;
-                cboDatabase.Text = _builder.InitialCatalog;
+                txtServerName.Text = saved.DataSource;
+                cboDatabase.Text = saved.InitialCatalog;
 
-                txtUser.Text = _builder.UserID;
-                txtPass.Text = _builder.Password;
+                txtUser.Text = saved.UserID;
+                txtPass.Text = saved.Password;
 
-                chkTrustedConnection.Checked = _builder.IntegratedSecurity;
-                chkPersistSecurity.Checked = _builder.PersistSecurityInfo;
+                chkTrustedConnection.Checked = saved.IntegratedSecurity;
+                chkPersistSecurity.Checked = saved.PersistSecurityInfo;
             }
 
             SetObjectFromControls();
@@ -372,6 +375,8 @@ namespace ZaltaVel.Setup
             _realConnString = txtConnString.Text;
             _fakeConnString = txtConnString.Text;
 
+            // As with the fields, an edited string must pass Test again before Next.
+            BtnNextEnabled = false;
             AppHelper.UpdateButtonState();
         }
 

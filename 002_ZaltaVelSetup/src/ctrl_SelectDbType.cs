@@ -42,8 +42,9 @@ namespace ZaltaVel.Setup
          }
 
          // The new SQL option is offered only for installs that include the service. Hiding the
-         // box does not uncheck it.
+         // box also unchecks it.
          chkSqlNew.Visible = (SetupInfo.ServerInstall);
+         if (!SetupInfo.ServerInstall) chkSqlNew.Checked = false;
          lblSqlNew.Visible = (SetupInfo.ServerInstall);
       }
 

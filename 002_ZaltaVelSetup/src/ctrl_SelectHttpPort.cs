@@ -43,7 +43,7 @@ namespace ZaltaVel.Setup
 				try
 				{
 					int valPort = int.Parse(txtPort.Text);
-					if (valPort > 0 && valPort < 65535)
+					if (valPort > 0 && valPort <= 65535)
 					{
 						return true;
 					}

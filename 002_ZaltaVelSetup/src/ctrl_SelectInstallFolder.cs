@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -84,8 +85,8 @@ namespace ZaltaVel.Setup
 		/// <summary>
 		/// This getter has side effects: it sets status text, arms _ignoreLeaveEvents and calls
 		/// OsaSetupControl.WaitForNextClick. Rules: the base folder must exist and hold no files or
-		/// subfolders, and the node name must be non-empty. Log and working folders are not checked
-		/// here.
+		/// subfolders but the chosen log and working folders, and the node name and both folder
+		/// boxes must be non-empty. Whether the log and working folders exist is not checked here.
 		/// </summary>
 		public bool BtnNextEnabled
 		{
@@ -95,13 +96,13 @@ namespace ZaltaVel.Setup
 
 				if(!Directory.Exists (txtBaseFolder.Text))
 					enabled = false;
-				else if(Directory.GetFileSystemEntries (txtBaseFolder.Text).Length > 0) //Ensure We have an empty folder!!
+				else if(Directory.GetFileSystemEntries (txtBaseFolder.Text).Except (new[] { txtLogFolder.Text, txtWorkingFolder.Text }).Any ()) //Ensure We have an empty folder!!
 				{
 					AppHelper.SetStatusText ("Status: Please select an empty folder.");
 					return false;
 				}
 
-				if(string.IsNullOrEmpty (txtNodeName.Text))
+				if(string.IsNullOrEmpty (txtNodeName.Text) || string.IsNullOrEmpty (txtLogFolder.Text) || string.IsNullOrEmpty (txtWorkingFolder.Text))
 					enabled = false;
 
 				// Clicking Next moves focus off a text box and raises Leave before Click. The flag
@@ -141,10 +142,9 @@ namespace ZaltaVel.Setup
 			{
 				SetupInfo.BaseFolder = txtBaseFolder.Text;
 
-				// CreateDirectory also creates missing parent folders and throws on empty or
-				// invalid text. With the proposed Log and Temp inside the base folder, the base
-				// folder is no longer empty afterwards, so coming back to this page leaves Next
-				// disabled.
+				// CreateDirectory also creates missing parent folders and throws on invalid text.
+				// With the proposed Log and Temp inside the base folder, the base folder holds
+				// them afterwards, which coming back to this page still accepts.
 				if(!Directory.Exists (txtLogFolder.Text))
 					Directory.CreateDirectory (txtLogFolder.Text);
 				SetupInfo.LogFolder = txtLogFolder.Text;

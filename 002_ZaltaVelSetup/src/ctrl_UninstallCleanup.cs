@@ -198,8 +198,8 @@ namespace ZaltaVel.Setup
 
     /// <summary>
     /// The entry is matched by BasePath against BaseFolder, ignoring case. With no match the list
-    /// is written back unchanged. Errors in that update are swallowed by the inner catch, so the
-    /// outer catch only sees failures around it.
+    /// is written back unchanged. Errors in that update are passed on by the inner catch, so the
+    /// outer catch reports them and returns false.
     /// </summary>
     private bool DeleteRegistry()
     {
@@ -217,7 +217,7 @@ namespace ZaltaVel.Setup
         }
         catch 
         {
-          //don't do anything
+          throw;
         }
 
         txtStatus.AppendText("Deleting Registry entries complete!" + Environment.NewLine);

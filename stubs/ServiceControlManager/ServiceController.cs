@@ -2,7 +2,7 @@
 // (Windows' service control manager), compiled into the setup in place of the framework assembly
 // when it is not built on Windows (ServiceControlManager.targets). Only the members the setup calls.
 //
-// A service is a key under HKLM\SYSTEM\CurrentControlSet\Services, as "sc create" (stubs/Cmd) records
+// A service is a key under HKLM\SYSTEM\CurrentControlSet\Services, as "sc create" (stubs/Sc) records
 // it. Mono stores key names in lower case, so the service's own name is kept in the value
 // "ServiceName". Start runs the service's program: `dotnet` on the .dll named like the ImagePath's
 // .exe (an app host's own app), from that folder, and records its process id in the value "Pid", so a

@@ -1,6 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ZaltaVel.Setup.Tests
@@ -42,6 +45,52 @@ namespace ZaltaVel.Setup.Tests
 				Assert.IsType(expected, form.CurrentControl);
 			}
 		}
+
+		[Fact]
+		public void SelectInstallFolder_NeedsLogAndTempFolders_AndTakesTheBaseFolderAgainAfterBack()
+		{
+			var basePath = TestFolders.NewTempFolder();
+			using (new frmMain())
+			using (var step = new ctrl_SelectInstallFolder())
+			{
+				step.Init();
+				Field<TextBox>(step, "txtNodeName").Text = "node1";
+				Field<TextBox>(step, "txtBaseFolder").Text = basePath;
+				Assert.False(step.BtnNextEnabled); // typed in, so no Log and Temp folders proposed
+
+				Field<TextBox>(step, "txtLogFolder").Text = Path.Combine(basePath, "Log");
+				Field<TextBox>(step, "txtWorkingFolder").Text = Path.Combine(basePath, "Temp");
+				Assert.True(step.BtnNextClicked());
+				Assert.True(Directory.Exists(Path.Combine(basePath, "Temp")));
+
+				// Back on this page, the base folder holds just the Log and Temp folders it made.
+				Assert.True(step.BtnNextEnabled);
+			}
+		}
+
+		[Fact]
+		public void DeployFiles_AFailedDestinationCheck_LeavesNextOffAndStartOn()
+		{
+			var basePath = TestFolders.NewTempFolder();
+			File.WriteAllText(Path.Combine(basePath, "Service"), "a file where the Service folder goes");
+			SetupInfo.BaseFolder = basePath;
+			SetupInfo.ServerInstall = true;
+			SetupInfo.WizardType = WizardType.Install;
+			using (new frmMain())
+			using (var step = new ctrl_DeployFiles())
+			{
+				typeof(ctrl_DeployFiles).GetMethod("cmdStart_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(step, new object[] { null, EventArgs.Empty });
+				var until = DateTime.UtcNow.AddSeconds(120);
+				while (Field<BackgroundWorker>(step, "bkworker").IsBusy && DateTime.UtcNow < until) Application.DoEvents();
+
+				Assert.Contains("Check directory failed: ", Field<TextBox>(step, "txtStatus").Text);
+				Assert.False(step.BtnNextEnabled);
+				Assert.True(Field<Button>(step, "cmdStart").Enabled);
+			}
+		}
+
+		private static T Field<T>(object owner, string name) =>
+			(T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
 		[Fact]
 		public void RuntimeInstallers_GetTheirLogFileInTheLogFolder()

@@ -1,23 +1,18 @@
-// Stand-in for Windows' cmd.exe and sc.exe, as the setup's SvcHelper.RunCommandAsAdmin starts them:
-//   cmd.exe /user:Administrator "cmd /C C:\Windows\system32\sc.exe create|delete <name> <option>= <value> ..."
-// It runs the command after /C; the only command it knows is sc.exe with "create" and "delete".
-// sc create records the service under HKLM\SYSTEM\CurrentControlSet\Services\<name> (ImagePath,
-// DisplayName, ObjectName, Start, Type, ErrorControl, and ServiceName: Mono keeps key names in lower
-// case) for the ServiceController stand-in (stubs/ServiceControlManager); sc delete removes it. The
-// output and exit codes are sc's.
+// Stand-in for Windows' sc.exe, as the setup's SvcHelper.RunCommandAsAdmin starts it:
+//   C:\Windows\system32\sc.exe create|delete <name> <option>= <value> ...
+// It knows only "create" and "delete". sc create records the service under
+// HKLM\SYSTEM\CurrentControlSet\Services\<name> (ImagePath, DisplayName, ObjectName, Start, Type,
+// ErrorControl, and ServiceName: Mono keeps key names in lower case) for the ServiceController
+// stand-in (stubs/ServiceControlManager); sc delete removes it. The output and exit codes are sc's.
 //
-// Mono splits the command line into words like a POSIX shell, so the quotes are gone by the time it
-// gets here (and a backslash outside them with it). The sc line is therefore read by its option
-// names: the service name is the words between the verb and the first option, and each value is the
-// words up to the next option.
+// The line is read by its option names: the service name is the words between the verb and the
+// first option, and each value is the words up to the next option.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
-namespace Cmd
+namespace Sc
 {
     public static class Program
     {
@@ -33,21 +28,7 @@ namespace Cmd
 
         public static int Main(string[] args)
         {
-            Match command = Regex.Match(string.Join(" ", args), @"(?:^|\s)/c\s+(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            if (!command.Success)
-            {
-                Console.Error.Write("This cmd.exe runs only \"cmd /C <command>\".\r\n");
-                return 1;
-            }
-
-            List<string> words = Words(command.Groups[1].Value.Trim());
-            string program = words.Count > 0 ? words[0].Split('\\', '/').Last() : "";
-            if (!program.Equals("sc.exe", StringComparison.OrdinalIgnoreCase) && !program.Equals("sc", StringComparison.OrdinalIgnoreCase))
-            {
-                Console.Error.Write("'" + program + "' is not recognized as an internal or external command,\r\noperable program or batch file.\r\n");
-                return 1;
-            }
-            return Sc(words.Skip(1).ToList());
+            return Sc(args.ToList());
         }
 
         private static int Sc(List<string> words)
@@ -145,12 +126,6 @@ namespace Cmd
         {
             Console.Out.Write("[SC] " + call + " FAILED " + code + ":\r\n\r\n" + message + "\r\n\r\n");
             return code;
-        }
-
-        /// <summary>Words split at blanks; a quoted part (when quotes are still there) is one word.</summary>
-        private static List<string> Words(string line)
-        {
-            return Regex.Matches(line, "(?:\"[^\"]*\"?|[^\\s\"]+)+").Cast<Match>().Select(m => m.Value.Replace("\"", "")).ToList();
         }
     }
 }
