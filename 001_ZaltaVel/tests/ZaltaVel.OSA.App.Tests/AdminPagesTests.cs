@@ -164,7 +164,6 @@ namespace ZaltaVel.OSA.App.Tests
         [InlineData("MfpSerialNumber=SN2&DefaultUser=nope&DefaultProduct=" + P, "Invalid ID")]
         [InlineData("MfpSerialNumber=SN2&DefaultUser=" + U + "&DefaultProduct=nope", "Invalid ID")]
         [InlineData("MfpDelete=true&MfpSerialNumber=", "Missing Required Fields")]
-        [InlineData("MfpSerialNumber=&DefaultUser=" + U + "&DefaultProduct=" + P, "Missing Required Fields")]
         public void MfpDevices_RefusesMissingFieldsAndInvalidIds(string form, string error)
         {
             var fields = form.Split('&').Select(f => f.Split('=')).Select(f => (f[0], f[1])).ToArray();

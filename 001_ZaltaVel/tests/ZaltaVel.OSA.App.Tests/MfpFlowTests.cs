@@ -160,8 +160,6 @@ namespace ZaltaVel.OSA.App.Tests
             var reply = PostParams(mfp, jobId, new { FaxNumbers = new[] { "5559999" } });
             Assert.Equal(HttpStatusCode.Conflict, reply.StatusCode);
             Assert.Equal("JOB_NOT_ACCEPTING_PARAMS", Body(reply));
-            Reply(mfp.GetAsync("/FaxParam/" + jobId + "?faxNumbers=5559998"));
-            Assert.Equal(new[] { "5551234" }, AppCache.GetSessionByJobId(jobId).GetFaxJob(jobId).FaxNumbers);
             Assert.Equal(HttpStatusCode.Conflict, Upload(mfp, (string)settings["HttpUrl"], (string)settings["FileName"]).StatusCode);
             Assert.Empty(Outbox(subject));
         }

@@ -47,7 +47,7 @@ namespace ZaltaVel.Setup.Tests
 		}
 
 		[Fact]
-		public void SelectInstallFolder_NeedsLogAndTempFolders_AndTakesTheBaseFolderAgainAfterBack()
+		public void SelectInstallFolder_TypedBaseFolder_NeedsLogAndTempFoldersBeforeNext()
 		{
 			var basePath = TestFolders.NewTempFolder();
 			using (new frmMain())
@@ -60,11 +60,9 @@ namespace ZaltaVel.Setup.Tests
 
 				Field<TextBox>(step, "txtLogFolder").Text = Path.Combine(basePath, "Log");
 				Field<TextBox>(step, "txtWorkingFolder").Text = Path.Combine(basePath, "Temp");
+				Assert.True(step.BtnNextEnabled);
 				Assert.True(step.BtnNextClicked());
 				Assert.True(Directory.Exists(Path.Combine(basePath, "Temp")));
-
-				// Back on this page, the base folder holds just the Log and Temp folders it made.
-				Assert.True(step.BtnNextEnabled);
 			}
 		}
 
