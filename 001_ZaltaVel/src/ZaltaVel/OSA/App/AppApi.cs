@@ -580,7 +580,7 @@ namespace ZaltaVel.OSA.App
             var idmData = new Dictionary<string, string>();
             if (job.UserId != Guid.Empty)
             {
-                idmData.Add($"impersonateLoginId", job.UserId.ToString());
+                idmData.Add("impersonateLoginId", job.UserId.ToString());
             }
 
             List<FileDetail> files = new List<FileDetail>();
@@ -625,7 +625,7 @@ namespace ZaltaVel.OSA.App
                         : coverPageResult.ErrorString);
                 if (!coverPageResult.Success)
                 {
-                    return new ApiResult<string>(false, $"Unable to retrieve product's default cover page: " + job.ProductId.ToString(), "");
+                    return new ApiResult<string>(false, "Unable to retrieve product's default cover page: " + job.ProductId.ToString(), "");
                 }
 
                 var coverPage = coverPageResult.Result;

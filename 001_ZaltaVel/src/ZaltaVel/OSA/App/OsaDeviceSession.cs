@@ -184,7 +184,7 @@ namespace ZaltaVel.OSA.App
         public string OsaFaxParamUrl(string jobId)
         {
             // A null or empty jobId gives "/FaxParam" with no trailing segment.
-            var url = (String.IsNullOrEmpty(jobId) ? $"/FaxParam" : $"/FaxParam/{jobId}");
+            var url = (String.IsNullOrEmpty(jobId) ? "/FaxParam" : $"/FaxParam/{jobId}");
             return url;
         }
         //

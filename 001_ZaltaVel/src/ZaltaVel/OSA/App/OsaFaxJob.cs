@@ -100,8 +100,8 @@ namespace ZaltaVel.OSA.App
                 // Any status outside CancellableJobStatuses is refused and logged as a warning,
                 // and the status is left unchanged.
                 if (!AppConst.CancellableJobStatuses.Contains(JobStatus)) {
-                    var rejectEntry = OsaJobLifecycleLog.Create($"{OsaLifecyclePhase.CANCEL}", $"{OsaLifecycleEvent.REJECTED}", this, sess);
-                    rejectEntry.Result    = $"{OsaLifecycleResult.REJECT}";
+                    var rejectEntry = OsaJobLifecycleLog.Create(OsaLifecyclePhase.CANCEL, OsaLifecycleEvent.REJECTED, this, sess);
+                    rejectEntry.Result    = OsaLifecycleResult.REJECT;
                     rejectEntry.ErrorCode = ERR_NOT_CANCELLABLE;
                     rejectEntry.Detail    = $"A cancel was refused because the job is {JobStatus}.";
                     OsaJobLifecycleLog.WriteFailure(rejectEntry, LogSeverity.Warning);
@@ -120,8 +120,8 @@ namespace ZaltaVel.OSA.App
                 // Only a completed scan may be sent. A second call sees FAX_STARTED and is
                 // refused, so each job is sent at most once.
                 if (JobStatus != JobStatus.SCAN_COMPLETED) {
-                    var rejectEntry = OsaJobLifecycleLog.Create($"{OsaLifecyclePhase.API}", $"{OsaLifecycleEvent.REJECTED}", this, sess);
-                    rejectEntry.Result    = $"{OsaLifecycleResult.REJECT}";
+                    var rejectEntry = OsaJobLifecycleLog.Create(OsaLifecyclePhase.API, OsaLifecycleEvent.REJECTED, this, sess);
+                    rejectEntry.Result    = OsaLifecycleResult.REJECT;
                     rejectEntry.ErrorCode = ERR_SEND_NOT_ALLOWED;
                     rejectEntry.Detail    = $"The fax was not submitted because the job is {JobStatus}.";
                     OsaJobLifecycleLog.WriteFailure(rejectEntry, LogSeverity.Warning);
@@ -139,8 +139,8 @@ namespace ZaltaVel.OSA.App
             if (prev == newStatus) return false;
             if (Finished)
             {
-                var rejectEntry = OsaJobLifecycleLog.Create($"{OsaLifecyclePhase.JOB}", $"{OsaLifecycleEvent.REJECTED}", this, sess);
-                rejectEntry.Result    = $"{OsaLifecycleResult.REJECT}";
+                var rejectEntry = OsaJobLifecycleLog.Create(OsaLifecyclePhase.JOB, OsaLifecycleEvent.REJECTED, this, sess);
+                rejectEntry.Result    = OsaLifecycleResult.REJECT;
                 rejectEntry.ErrorCode = ERR_TERMINAL_STATUS;
                 rejectEntry.Detail    = $"A change to {newStatus} was refused because the job is already {prev}. {reason ?? ""}".Trim();
                 OsaJobLifecycleLog.WriteFailure(rejectEntry, LogSeverity.Warning);
@@ -151,7 +151,7 @@ namespace ZaltaVel.OSA.App
             JobStatus = newStatus;
             _phaseTimer.Restart();
 
-            var entry = OsaJobLifecycleLog.Create($"{OsaLifecyclePhase.JOB}", $"{OsaLifecycleEvent.STATUS_CHANGED}", this, sess);
+            var entry = OsaJobLifecycleLog.Create(OsaLifecyclePhase.JOB, OsaLifecycleEvent.STATUS_CHANGED, this, sess);
             entry.PreviousStatus = prev;
             entry.PhaseMs        = phaseMs;
             entry.Detail         = reason ?? "";
@@ -159,12 +159,12 @@ namespace ZaltaVel.OSA.App
             // also get an OK result.
             if (newStatus == JobStatus.JOB_FAILED)
             {
-                entry.Result = $"{OsaLifecycleResult.FAIL}";
+                entry.Result = OsaLifecycleResult.FAIL;
                 OsaJobLifecycleLog.WriteFailure(entry, LogSeverity.Error);
             }
             else
             {
-                if (Finished) entry.Result = $"{OsaLifecycleResult.OK}";
+                if (Finished) entry.Result = OsaLifecycleResult.OK;
                 OsaJobLifecycleLog.Write(entry, LogSeverity.Info, LogVerbocity.Verbose);
             }
             return true;
