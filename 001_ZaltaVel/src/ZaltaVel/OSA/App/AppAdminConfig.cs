@@ -141,8 +141,7 @@ namespace ZaltaVel.OSA.App
         public AppAdminConfig Load() {
 			// Returns a new instance rather than filling this one. A fresh default config is
 			// passed as the fallback.
-			var cfg = WF.SDK.Common.XmlSerializationHelper.LoadFromDisk<AppAdminConfig>(file, null, new AppAdminConfig());
-			return cfg;
+			return WF.SDK.Common.XmlSerializationHelper.LoadFromDisk<AppAdminConfig>(file, null, new AppAdminConfig());
 		}
 
 

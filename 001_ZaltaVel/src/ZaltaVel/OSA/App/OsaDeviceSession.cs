@@ -131,8 +131,7 @@ namespace ZaltaVel.OSA.App
         public OsaFaxJob GetFaxJob(string jobId)
         {
             // Returns null for an unknown id. Ids are compared ordinally, so case matters.
-            var faxJob = FaxJobs.FirstOrDefault(i => i.JobId == jobId);
-            return faxJob;
+            return FaxJobs.FirstOrDefault(i => i.JobId == jobId);
         }
         //
         //========================================================================================================================
@@ -141,8 +140,7 @@ namespace ZaltaVel.OSA.App
         {
             // GetMfpBaseUrl is joined directly to "mfpcommon", so it must end with a slash.
             // callBack and Key are appended without encoding.
-            var url =(CurrentRequest.GetMfpBaseUrl() + "mfpcommon/GetDeviceSettings/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key);
-            return url;
+            return CurrentRequest.GetMfpBaseUrl() + "mfpcommon/GetDeviceSettings/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key;
         }
         //
         //========================================================================================================================
@@ -150,8 +148,7 @@ namespace ZaltaVel.OSA.App
         public string MfpGetJobSettableElementsURL(string callBack)
         {
             // GetMfpUrl is joined with a leading slash, so it must not end with one.
-            var url = (CurrentRequest.GetMfpUrl() + "/GetJobSettableElements/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key);
-            return url;
+            return CurrentRequest.GetMfpUrl() + "/GetJobSettableElements/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key;
         }
         //
         //========================================================================================================================
@@ -159,24 +156,21 @@ namespace ZaltaVel.OSA.App
         public string MfpExecuteJobURL(string callBack, string jobId)
         {
             var jobParams = System.Web.HttpUtility.UrlEncode((new System.Text.RegularExpressions.Regex(@"/$")).Replace(CurrentRequest.GetOsaBaseUrl(), "") + "/GetScanJobSettings/" + jobId);
-            var url = (CurrentRequest.GetMfpUrl() + "/ExecuteJob/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key + "&paramsurl=" + jobParams);
-            return url;
+            return CurrentRequest.GetMfpUrl() + "/ExecuteJob/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key + "&paramsurl=" + jobParams;
         }
         //
         //========================================================================================================================
         //
         public string MfpGetJobStatusUrl(string callBack, string jobId)
         {
-            var url = (CurrentRequest.GetMfpUrl() + "/GetJobStatus/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key + "&jobid=" + jobId);
-            return url;
+            return CurrentRequest.GetMfpUrl() + "/GetJobStatus/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key + "&jobid=" + jobId;
         }
         //
         //========================================================================================================================
         //
         public string MfpCancelJobUrl(string callBack, string jobId)
         {
-            var url = (CurrentRequest.GetMfpUrl() + "/CancelJob/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key + "&jobid=" + jobId);
-            return url;
+            return CurrentRequest.GetMfpUrl() + "/CancelJob/v1?res=jsonp&callback=" + callBack + "&vkey=" + CurrentRequest.Key + "&jobid=" + jobId;
         }
         //
         //========================================================================================================================
@@ -184,8 +178,7 @@ namespace ZaltaVel.OSA.App
         public string OsaFaxParamUrl(string jobId)
         {
             // A null or empty jobId gives "/FaxParam" with no trailing segment.
-            var url = (String.IsNullOrEmpty(jobId) ? "/FaxParam" : $"/FaxParam/{jobId}");
-            return url;
+            return String.IsNullOrEmpty(jobId) ? "/FaxParam" : $"/FaxParam/{jobId}";
         }
         //
         //========================================================================================================================
@@ -194,24 +187,21 @@ namespace ZaltaVel.OSA.App
         {
             // These page paths are relative to the app root. An empty jobId leaves a trailing
             // slash, as in "/Main/".
-            var url = ($"/Main/{jobId}");
-            return url;
+            return $"/Main/{jobId}";
         } 
         //
         //========================================================================================================================
         //
         public string OsaStatusPage(string jobId)
         {
-            var url = ($"/JobStatus/{jobId}");
-            return url;
+            return $"/JobStatus/{jobId}";
         }
         //
         //========================================================================================================================
         //
         public string OsaStatusUrl(string jobId)
         {
-            var url = ($"/Status/{jobId}");
-            return url;
+            return $"/Status/{jobId}";
         }
         //
         //========================================================================================================================
@@ -220,24 +210,21 @@ namespace ZaltaVel.OSA.App
         {
             // Built from the OSA base, unlike the relative page paths, so the result is absolute.
             // Only a single trailing slash is removed.
-            var url = (new System.Text.RegularExpressions.Regex(@"/$")).Replace(CurrentRequest.GetOsaBaseUrl(), "") + $"/ScanFileUpload/{jobId}";
-            return url;
+            return (new System.Text.RegularExpressions.Regex(@"/$")).Replace(CurrentRequest.GetOsaBaseUrl(), "") + $"/ScanFileUpload/{jobId}";
         }
         //
         //========================================================================================================================
         //
         public string OsaEventSinkUrl(string jobId)
         {
-            var url = (new System.Text.RegularExpressions.Regex(@"/$")).Replace(CurrentRequest.GetOsaBaseUrl(), "") + "/EventSink/" + jobId;
-            return url;
+            return (new System.Text.RegularExpressions.Regex(@"/$")).Replace(CurrentRequest.GetOsaBaseUrl(), "") + "/EventSink/" + jobId;
         }
         //
         //========================================================================================================================
         //
         public string OsaCancelJobUrl(string jobId)
         {
-            var url = $"/Cancel/{jobId}";
-            return url;
+            return $"/Cancel/{jobId}";
         }
     }
 }

@@ -16,10 +16,9 @@ namespace ZaltaVel.OSA.App
 
         public static string GetJobId(HttpRequest request)
         {
-            bool hasValue = request.Query.TryGetValue(JOB_ID_QUERY_STRING_KEY, out StringValues ret);
             // A repeated jobId yields only its first value. A missing key returns "" rather than
             // null.
-            if (hasValue == true && ret.Count > 0)
+            if (request.Query.TryGetValue(JOB_ID_QUERY_STRING_KEY, out StringValues ret) && ret.Count > 0)
             {
                 return ret[0];
             }

@@ -31,8 +31,7 @@ namespace ZaltaVel.OSA.App.Cache
             if (searchCache.TryGetValue(searchKey, out var aList))
             {
                 var pagedResults = aList.Skip(options.SkipFirstCount).Take(options.ResultCountLimit).ToList();
-                var x = new ContactSearchResult(aList.Count, pagedResults);
-                return x;
+                return new ContactSearchResult(aList.Count, pagedResults);
             }
 
             var result = new List<Contact>();
@@ -70,8 +69,7 @@ namespace ZaltaVel.OSA.App.Cache
             searchCache[searchKey] = result;
 
             var paged = result.Skip(options.SkipFirstCount).Take(options.ResultCountLimit).ToList();
-            var y = new ContactSearchResult(result.Count, paged);
-            return y;
+            return new ContactSearchResult(result.Count, paged);
 
         }
 

@@ -143,9 +143,7 @@ namespace ZaltaVel.OSA.App.Controllers
             var options = new ContactSearchOptions(session.UiSessionId, userId, productId, search, skip, limit,
                 visibility);
 
-            var result = ContactCache.GetContacts(options);
-
-            return result;
+            return ContactCache.GetContacts(options);
         }
 
         private IActionResult GetResponse(string errorMessage)
