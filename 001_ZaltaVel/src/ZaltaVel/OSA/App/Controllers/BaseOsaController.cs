@@ -75,7 +75,7 @@ public class BaseOsaController : ControllerBase
     {
         try
         {
-            Microsoft.AspNetCore.Http.HttpRequestRewindExtensions.EnableBuffering(request);
+            request.EnableBuffering();
             using var reader = new StreamReader(request.Body, Encoding.UTF8, false, 1024, true);
             var ret = await reader.ReadToEndAsync();
             if (request.Body.CanSeek) request.Body.Seek(0, SeekOrigin.Begin);

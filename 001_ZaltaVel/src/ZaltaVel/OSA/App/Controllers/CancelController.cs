@@ -52,7 +52,7 @@ namespace ZaltaVel.OSA.App.Controllers
 
                 if (job == null)
                 {
-                    AppLog.WriteLine("No matching job was found matching jobId: " + jobId.ToString(), MODNAME, Error, Quiet);
+                    AppLog.WriteLine("No matching job was found matching jobId: " + jobId, MODNAME, Error, Quiet);
                     var missingEntry = OsaJobLifecycleLog.Create("CANCEL", "MISSING", null, session, jobId);
                     missingEntry.ErrorCode = RESULT_NOT_FOUND;
                     missingEntry.Detail = "No job matched the jobId, so there was nothing to cancel.";
@@ -62,7 +62,7 @@ namespace ZaltaVel.OSA.App.Controllers
 
                 if (job.TryCancel(session, "The user canceled the job from the status screen."))
                 {
-                    AppLog.WriteLine("Set JobStatus to Canceled for job with matching jobId: " + jobId.ToString(), MODNAME, Info, Everything);
+                    AppLog.WriteLine("Set JobStatus to Canceled for job with matching jobId: " + jobId, MODNAME, Info, Everything);
                     OsaJobLifecycleLog.Write("CANCEL", "ACCEPTED", job, session);
                     return Result(RESULT_CANCELED);
                 }

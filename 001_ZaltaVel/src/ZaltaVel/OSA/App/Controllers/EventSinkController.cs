@@ -48,7 +48,7 @@ namespace ZaltaVel.OSA.App.Controllers
 
                 if (job == null)
                 {
-                    AppLog.WriteLine("No matching job was found matching jobId: " + jobId.ToString(), MODNAME, Error, Quiet);
+                    AppLog.WriteLine("No matching job was found matching jobId: " + jobId, MODNAME, Error, Quiet);
                     return;
                 }
 
@@ -90,7 +90,7 @@ namespace ZaltaVel.OSA.App.Controllers
 
                 if (job == null)
                 {
-                    AppLog.WriteLine("No matching job was found matching jobId: " + jobId.ToString(), MODNAME, Error, Quiet);
+                    AppLog.WriteLine("No matching job was found matching jobId: " + jobId, MODNAME, Error, Quiet);
                     return;
                 }
 

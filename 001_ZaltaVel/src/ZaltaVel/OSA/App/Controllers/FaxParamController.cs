@@ -57,12 +57,12 @@ namespace ZaltaVel.OSA.App.Controllers
 				}
 				if (sess == null)
 				{
-					AppLog.WriteLine("No matching session was found matching jobId: " + jobId.ToString(), MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
+					AppLog.WriteLine("No matching session was found matching jobId: " + jobId, MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
 					return;
 				}
 				if (job == null)
 				{
-					AppLog.WriteLine("No matching job was found matching jobId: " + jobId.ToString(), MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
+					AppLog.WriteLine("No matching job was found matching jobId: " + jobId, MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
 					return;
 				}
 				// As in Post, a terminal job never accepts parameters.
@@ -127,13 +127,13 @@ namespace ZaltaVel.OSA.App.Controllers
 				}
 				if (sess == null)
 				{
-					AppLog.WriteLine("No matching session was found matching jobId: " + jobId.ToString(), MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
+					AppLog.WriteLine("No matching session was found matching jobId: " + jobId, MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
 					LogRejected(null, null, jobId, ERR_NO_SESSION, "No session matched the jobId.", timer);
 					return NotFound(ERR_NO_SESSION);
 				}
 				if (job == null)
 				{
-					AppLog.WriteLine("No matching job was found matching jobId: " + jobId.ToString(), MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
+					AppLog.WriteLine("No matching job was found matching jobId: " + jobId, MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
 					LogRejected(null, sess, jobId, ERR_NO_JOB, "No job matched the jobId.", timer);
 					return NotFound(ERR_NO_JOB);
 				}
@@ -184,7 +184,7 @@ namespace ZaltaVel.OSA.App.Controllers
 					.Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
 				if (fileFaxNumbers.Count <= 0)
 				{
-					AppLog.WriteLine("Provided FaxParams Json was missing fax numbers -- JobId: " + jobId.ToString(), MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
+					AppLog.WriteLine("Provided FaxParams Json was missing fax numbers -- JobId: " + jobId, MODNAME, LogSeverity.Error, LogVerbocity.Quiet);
 					LogRejected(job, sess, jobId, ERR_MISSING_FAX_NUMBERS, "The posted parameters had no fax numbers.", timer);
 					return BadRequest(ERR_MISSING_FAX_NUMBERS);
 				}
@@ -242,7 +242,7 @@ namespace ZaltaVel.OSA.App.Controllers
 			catch (Exception e)
 			{
 				AppLog.WriteLine(e, MODNAME, "", LogSeverity.Error);
-				return StatusCode(500);
+				return StatusCode(StatusCodes.Status500InternalServerError);
 			}
 			finally
 			{

@@ -30,7 +30,7 @@ namespace ZaltaVel.OSA.App.Controllers
 		private string GetPrinterJson()
 		{
 			List<MfpConfig> printers = AppConfig.AdminConfig.MfpDevices;
-			IEnumerable<string> arr = from MfpConfig printer in printers select "\"" + printer.SerialNumber + "\": " + Newtonsoft.Json.JsonConvert.SerializeObject(printer);
+			IEnumerable<string> arr = from printer in printers select "\"" + printer.SerialNumber + "\": " + Newtonsoft.Json.JsonConvert.SerializeObject(printer);
 			return "{ " + String.Join(",", arr) + " }";
 		}	
 	}

@@ -150,9 +150,9 @@ namespace ZaltaVel.OSA.App.Pages.Admin
             var newPrinter = new MfpConfig();
 
             // Whitespace-only admin defaults become empty strings.
-            newPrinter.DefaultSubject = string.IsNullOrWhiteSpace(AppConfig.AdminConfig.DefaultSubject) ? "" : (string)AppConfig.AdminConfig.DefaultSubject;
-            newPrinter.DefaultCoverPageFrom = string.IsNullOrWhiteSpace(AppConfig.AdminConfig.DefaultCoverPageFrom) ? "" : (string)AppConfig.AdminConfig.DefaultCoverPageFrom;
-            newPrinter.EmailFeedback = string.IsNullOrWhiteSpace(AppConfig.AdminConfig.DefaultEmail) ? "" : (string)AppConfig.AdminConfig.DefaultEmail;
+            newPrinter.DefaultSubject = string.IsNullOrWhiteSpace(AppConfig.AdminConfig.DefaultSubject) ? "" : AppConfig.AdminConfig.DefaultSubject;
+            newPrinter.DefaultCoverPageFrom = string.IsNullOrWhiteSpace(AppConfig.AdminConfig.DefaultCoverPageFrom) ? "" : AppConfig.AdminConfig.DefaultCoverPageFrom;
+            newPrinter.EmailFeedback = string.IsNullOrWhiteSpace(AppConfig.AdminConfig.DefaultEmail) ? "" : AppConfig.AdminConfig.DefaultEmail;
 
             // Guid.Empty means no default is set, so MfpConfig's own value is kept.
             if (AppConfig.AdminConfig.DefaultProdId != Guid.Empty)
