@@ -109,18 +109,16 @@ namespace ZaltaVel.OSA.App
 			}
 
 			//ok - we got a password
-			var cleartext = pw.Value.Jumbled;
-			// cleartext holds the Jumbled value and jumbled holds the Clear one. The lines below
-			// use them in that way.
-			var jumbled   = pw.Value.Clear;
+			var jumbled = pw.Value.Jumbled;
+			var clear   = pw.Value.Clear;
 
 			//the xml file has cleartext password
 			//jumble it and save it back
-			if (Pass == jumbled) {
+			if (Pass == clear) {
 				
 				// When the file held the Clear form, the Jumbled form is saved to disk, then Pass
 				// is set back to Clear below.
-				Pass = cleartext;
+				Pass = jumbled;
 				_Save();
 
 				AppLog.WriteError("AppAdminConfig.UpdatePassword: Updating XML Config's clear text password.");
@@ -128,7 +126,7 @@ namespace ZaltaVel.OSA.App
 			}
 			
 			//finally update the password
-			Pass = jumbled;
+			Pass = clear;
 			
 			//no reason to save this
 

@@ -10,13 +10,13 @@ namespace ZaltaVel.OSA.App
 
         private static Timer _timer = null;                
 
-        private static int _intervalMecs = 60 * 60 * 1000; //every hour
+        private static int _intervalMs = 60 * 60 * 1000; //every hour
 
         static AppCleanup()
         {
             TimerCallback tc = new TimerCallback(Execute);
             _timer = new Timer(tc);
-            _timer.Change(_intervalMecs, -1);
+            _timer.Change(_intervalMs, -1);
         }
 
         public static void Init()
@@ -37,7 +37,7 @@ namespace ZaltaVel.OSA.App
             {
                 AppLog.WriteLine(ex, MODNAME);
             }
-            finally { _timer.Change(_intervalMecs, -1); }
+            finally { _timer.Change(_intervalMs, -1); }
         }
     }
 }

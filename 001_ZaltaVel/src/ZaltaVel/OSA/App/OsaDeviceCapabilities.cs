@@ -93,13 +93,13 @@ namespace ZaltaVel.OSA.App
             if (duplexModeProperties == null)
                 return;
 
-            var duplexModeDefault = duplexModeProperties.Value;
+            var duplexModeObj = duplexModeProperties.Value;
 
-            var duplexModeDefaultValue = duplexModeDefault["default"];
-            if (duplexModeDefaultValue != null)
-                this.DefaultDuplexMode = ParseDuplexMode(duplexModeDefaultValue.ToString());
+            var duplexModeDefault = duplexModeObj["default"];
+            if (duplexModeDefault != null)
+                this.DefaultDuplexMode = ParseDuplexMode(duplexModeDefault.ToString());
 
-            var duplexModeList = duplexModeDefault["list"];
+            var duplexModeList = duplexModeObj["list"];
             if (duplexModeList != null)
             {
                 var supportedModeText = duplexModeList.ToObject<string[]>();

@@ -82,7 +82,7 @@ namespace ZaltaVel.OSA.App
             // increment doubles each try: 2750, 3250, 4250, 6250 ms, up to about 514 s before try
             // 21 fails.
             const int STARTING_SLEEP_BETWEEN_RETRIES_IN_MS = 250;
-            const int RETRIES_BEFORE_SPEND_INCREASE = 10;
+            const int RETRIES_BEFORE_SLEEP_INCREASE = 10;
             const int INCREASE_IN_MS = 250;
 
             int sleepBetweenRetriesInMs = STARTING_SLEEP_BETWEEN_RETRIES_IN_MS;
@@ -141,7 +141,7 @@ namespace ZaltaVel.OSA.App
 
                         Thread.Sleep(sleepBetweenRetriesInMs);
 
-                        if (attempts > RETRIES_BEFORE_SPEND_INCREASE)
+                        if (attempts > RETRIES_BEFORE_SLEEP_INCREASE)
                         {
                             sleepIncreaseInMs *= 2;
                         }

@@ -6,11 +6,11 @@ namespace ZaltaVel.OSA.App
     public class PropNameValue
     {
         public string value;
-        public string displyName;
-        public PropNameValue(string value, string displyName)
+        public string displayName;
+        public PropNameValue(string value, string displayName)
         {
             this.value = value;
-            this.displyName = displyName;
+            this.displayName = displayName;
         }
     }
 }

@@ -28,10 +28,10 @@ namespace ZaltaVel.OSA.App.Cache
             // UpdateCache drops, never into the fresh one.
             var searchCache = _searchCache;
             var searchKey = new SearchCacheKey(options.SessionId, options.UserId, options.ProductId, options.SearchText, options.VisibilityOptions);
-            if (searchCache.TryGetValue(searchKey, out var aList))
+            if (searchCache.TryGetValue(searchKey, out var cachedResults))
             {
-                var pagedResults = aList.Skip(options.SkipFirstCount).Take(options.ResultCountLimit).ToList();
-                return new ContactSearchResult(aList.Count, pagedResults);
+                var pagedResults = cachedResults.Skip(options.SkipFirstCount).Take(options.ResultCountLimit).ToList();
+                return new ContactSearchResult(cachedResults.Count, pagedResults);
             }
 
             var result = new List<Contact>();

@@ -66,9 +66,9 @@ public class BaseOsaController : ControllerBase
 
     public async Task<Result<T>> DeserializeRequestJsonAsync<T>(HttpRequest request)
     {
-        var complex = await this.ReadRequestJsonAsync<T>(request);
-        if (!complex.Success) return new Result<T>(complex.Exception ?? new InvalidDataException(complex.FailureDetail), complex.FailureDetail);
-        return new Result<T>(complex.Value, complex.FailureDetail);
+        var readResult = await this.ReadRequestJsonAsync<T>(request);
+        if (!readResult.Success) return new Result<T>(readResult.Exception ?? new InvalidDataException(readResult.FailureDetail), readResult.FailureDetail);
+        return new Result<T>(readResult.Value, readResult.FailureDetail);
     }
 
     public async Task<Result<string>> ReadRequestBodyAsync(HttpRequest request)

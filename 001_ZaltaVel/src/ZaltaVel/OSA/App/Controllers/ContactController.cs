@@ -151,9 +151,9 @@ namespace ZaltaVel.OSA.App.Controllers
             return this.GetResponse(new ContactResponse(errorMessage));
         }
 
-        private IActionResult GetResponse(ContactResponse obj)
+        private IActionResult GetResponse(ContactResponse response)
         {
-            var output = JsonConvert.SerializeObject(obj);
+            var output = JsonConvert.SerializeObject(response);
             return Content(output, "application/json");
         }
     }

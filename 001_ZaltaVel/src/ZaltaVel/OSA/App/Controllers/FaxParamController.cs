@@ -34,7 +34,7 @@ namespace ZaltaVel.OSA.App.Controllers
 		[HttpGet]
 		public void Get(string jobId = null)
 		{
-			var timer = DateTime.Now;
+			var startTime = DateTime.Now;
 			try
 			{
 				AppLog.WriteLine(MODNAME + " Get() Called. Jobid: " + jobId, MODNAME, LogSeverity.Info, LogVerbocity.Verbose);
@@ -96,7 +96,7 @@ namespace ZaltaVel.OSA.App.Controllers
 			}
 			finally
 			{
-				Trace.WriteLine("FaxParam (Get): took " + (DateTime.Now - timer).TotalMilliseconds.ToString("n1") + "ms. JobId: " + jobId);
+				Trace.WriteLine("FaxParam (Get): took " + (DateTime.Now - startTime).TotalMilliseconds.ToString("n1") + "ms. JobId: " + jobId);
 			}
 		}
 
@@ -210,13 +210,13 @@ namespace ZaltaVel.OSA.App.Controllers
 				// an empty name rather than going out of range.
 				if (faxParams.RecipientNames != null)
 				{
-					for (int num = 0; num < fileFaxNumbers.Count; num++)
+					for (int i = 0; i < fileFaxNumbers.Count; i++)
 					{
-						string str2 = StringHelper.StripNonNumeric(fileFaxNumbers[num]);
-						if (!string.IsNullOrEmpty(str2))
+						string faxNumber = StringHelper.StripNonNumeric(fileFaxNumbers[i]);
+						if (!string.IsNullOrEmpty(faxNumber))
 						{
-							string str3 = (num < faxParams.RecipientNames.Count) ? (faxParams.RecipientNames[num] ?? "") : "";
-							job.RecipientNames[str2] = str3;
+							string recipientName = (i < faxParams.RecipientNames.Count) ? (faxParams.RecipientNames[i] ?? "") : "";
+							job.RecipientNames[faxNumber] = recipientName;
 						}
 					}
 				}

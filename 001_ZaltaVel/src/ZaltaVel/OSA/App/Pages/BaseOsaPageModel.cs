@@ -199,11 +199,11 @@ namespace ZaltaVel.OSA.App.Pages
                     errors = " " + errors;
                 }
 
-                string error = "This MFP " + CreateMfpLogInfoString() + " is not correctly configured." + errors;
+                string logMessage = "This MFP " + CreateMfpLogInfoString() + " is not correctly configured." + errors;
 
                 // The device shows only this generic text; the detailed reasons go to the log.
-                var error2 = AppCache.AddOsaError("CONFIG ERROR", "This device is not configured correctly. Contact the administrator.");
-                return RedirectError(error2, error);
+                var error = AppCache.AddOsaError("CONFIG ERROR", "This device is not configured correctly. Contact the administrator.");
+                return RedirectError(error, logMessage);
             }
 
             return null;

@@ -91,8 +91,8 @@ namespace ZaltaVel.OSA.App.Pages.Admin
             var tempOldPassword = AppConfig.AdminConfig.Pass;
             // The new password is tried against the current account at admin level. A null result
             // means it was rejected, and nothing is saved.
-            LoginInfo temp = AppApi.Authenticate_WithAccount(username, password, AppApi.Account, UserRoleLevel.Admin);
-            if (temp == null)
+            LoginInfo login = AppApi.Authenticate_WithAccount(username, password, AppApi.Account, UserRoleLevel.Admin);
+            if (login == null)
             {
                AppConfig.AdminConfig.Pass = tempOldPassword;
                return new JsonResult(new { success = false, message = "Failed to Login with new Password. Configuration Unchanged." });

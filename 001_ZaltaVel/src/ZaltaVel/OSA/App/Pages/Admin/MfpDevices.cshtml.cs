@@ -74,8 +74,8 @@ namespace ZaltaVel.OSA.App.Pages.Admin
 
         public IActionResult OnPost()
         {
-            var context = HttpContext.Request;
-            var form = context.Form;
+            var request = HttpContext.Request;
+            var form = request.Form;
 
             if (form == null || form.Count == 0)
                 return new JsonResult(new { success = false, error = "Missing Required Fields" });
