@@ -21,14 +21,14 @@ using Xunit;
 namespace ZaltaVel.OSA.App.Tests
 {
     /// <summary>
-    /// The admin configuration job: the admin pages and their config endpoints, through the app's
+    /// The admin configuration: the admin pages and their config endpoints, through the app's
     /// pipeline as a browser uses them (GET the page for the antiforgery token and cookie, then
     /// POST the form).
     /// </summary>
     [Collection(WebTestHost.Collection)]
     public class AdminPagesTests : IDisposable
     {
-        private const string P = "c1000000-0000-0000-0000-000000000001", U = "b1000000-0000-0000-0000-000000000003";
+        private const string ProductIdText = "c1000000-0000-0000-0000-000000000001", UserIdText = "b1000000-0000-0000-0000-000000000003";
         private readonly WebTestHost _host;
         private readonly AppAdminConfig _config = AppConfig.AdminConfig;
 
@@ -99,7 +99,7 @@ namespace ZaltaVel.OSA.App.Tests
         {
             var client = SignIn();
             var reply = PostJson(client, "/Admin/Defaults", ("DefaultEmail", "fb@test.example"), ("DefaultSubject", "Subj"), ("DefaultCoverPageFrom", "Desk"),
-                ("DefaultProduct", P), ("DefaultUser", U), ("AllowContacts", "true"), ("AllowAccountContacts", "true"), ("AllowUserContacts", "true"));
+                ("DefaultProduct", ProductIdText), ("DefaultUser", UserIdText), ("AllowContacts", "true"), ("AllowAccountContacts", "true"), ("AllowUserContacts", "true"));
             Assert.Equal("Account Config Saved.", (string)reply["message"]);
             Assert.Equal((WebTestHost.ProductId, WebTestHost.UserId), (_config.DefaultProdId, _config.DefaultUserId));
             Assert.Equal((false, true, false, true), (_config.AllowAnyMfp, _config.DefaultShowAccountContacts, _config.DefaultShowProductContacts, _config.DefaultShowUserContacts));
@@ -140,18 +140,18 @@ namespace ZaltaVel.OSA.App.Tests
         public void MfpDevices_AddsUpdatesAndDeletes_AndPrinterConfigListsThemBySerial()
         {
             var client = SignIn();
-            var added = PostJson(client, "/Admin/MfpDevices", ("MfpSerialNumber", "SN1"), ("DefaultProduct", P), ("DefaultUser", U), ("MfpName", "Lobby"),
+            var added = PostJson(client, "/Admin/MfpDevices", ("MfpSerialNumber", "SN1"), ("DefaultProduct", ProductIdText), ("DefaultUser", UserIdText), ("MfpName", "Lobby"),
                 ("MfpLocation", "Floor 1"), ("AllowAccountContacts", "Show"), ("AllowUserContacts", "2"));
             Assert.Equal((true, "Printer Config Saved."), (added.Value<bool>("success"), (string)added["error"]));
             Assert.Contains("<SerialNumber>SN1</SerialNumber>", File.ReadAllText(_host.ConfigFile));
 
-            PostJson(client, "/Admin/MfpDevices", ("MfpSerialNumber", "SN1"), ("DefaultProduct", Guid.Empty.ToString()), ("DefaultUser", U), ("MfpName", "Lobby 2"));
+            PostJson(client, "/Admin/MfpDevices", ("MfpSerialNumber", "SN1"), ("DefaultProduct", Guid.Empty.ToString()), ("DefaultUser", UserIdText), ("MfpName", "Lobby 2"));
             var mfp = Assert.Single(_config.MfpDevices);
             Assert.Equal(("Lobby 2", "", Guid.Empty, MfpConfig.ShowContactState.Default), (mfp.Name, mfp.Location, mfp.DefaultProductId, mfp._showAccountContacts));
 
             var printers = JObject.Parse(client.GetStringAsync("/Admin/Config/PrinterConfig").Result);
             Assert.Equal(new[] { "SN1" }, printers.Properties().Select(p => p.Name));
-            Assert.Equal(("Lobby 2", U), ((string)printers["SN1"]["Name"], (string)printers["SN1"]["DefaultUserId"]));
+            Assert.Equal(("Lobby 2", UserIdText), ((string)printers["SN1"]["Name"], (string)printers["SN1"]["DefaultUserId"]));
 
             var deleted = PostJson(client, "/Admin/MfpDevices", ("MfpSerialNumber", "SN1"), ("MfpDelete", "true"));
             Assert.Equal("Printer Deleted.", (string)deleted["error"]);
@@ -160,9 +160,9 @@ namespace ZaltaVel.OSA.App.Tests
         }
 
         [Theory]
-        [InlineData("MfpSerialNumber=SN2&DefaultUser=" + U, "Missing Required Fields")]
-        [InlineData("MfpSerialNumber=SN2&DefaultUser=nope&DefaultProduct=" + P, "Invalid ID")]
-        [InlineData("MfpSerialNumber=SN2&DefaultUser=" + U + "&DefaultProduct=nope", "Invalid ID")]
+        [InlineData("MfpSerialNumber=SN2&DefaultUser=" + UserIdText, "Missing Required Fields")]
+        [InlineData("MfpSerialNumber=SN2&DefaultUser=nope&DefaultProduct=" + ProductIdText, "Invalid ID")]
+        [InlineData("MfpSerialNumber=SN2&DefaultUser=" + UserIdText + "&DefaultProduct=nope", "Invalid ID")]
         [InlineData("MfpDelete=true&MfpSerialNumber=", "Missing Required Fields")]
         public void MfpDevices_RefusesMissingFieldsAndInvalidIds(string form, string error)
         {
@@ -181,7 +181,7 @@ namespace ZaltaVel.OSA.App.Tests
             var products = json["products"].Select(p => $"{p["id"]} {p["name"]}: " + string.Join(",", p["users"].Select(u => $"{u["name"]}={u["id"]}")));
             Assert.Equal(new[]
             {
-                $"{P} Main Line: {WebTestHost.AdminUser}={WebTestHost.AdminId},{WebTestHost.SuperUser}={WebTestHost.SuperUserId},{WebTestHost.PlainUser}={U}",
+                $"{ProductIdText} Main Line: {WebTestHost.AdminUser}={WebTestHost.AdminId},{WebTestHost.SuperUser}={WebTestHost.SuperUserId},{WebTestHost.PlainUser}={UserIdText}",
                 $"{WebTestHost.Product2Id} Second Line: {WebTestHost.AdminUser}={WebTestHost.AdminId},{WebTestHost.SuperUser}={WebTestHost.SuperUserId}",
             }, products);
         }

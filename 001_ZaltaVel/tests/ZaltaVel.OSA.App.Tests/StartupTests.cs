@@ -13,15 +13,15 @@ using ZaltaVel.OSA.App.Helpers;
 namespace ZaltaVel.OSA.App.Tests
 {
     /// <summary>
-    /// The web app's start job: the service starts (Program.Init as Main joins it: config, login,
+    /// The web app's start: the service starts (Program.Init as Main joins it: config, login,
     /// BulkLoader, contact cache, log file) and the rules that start rests on.
     /// </summary>
     [Collection(WebTestHost.Collection)]
-    public class StartupJobTests
+    public class StartupTests
     {
         private readonly WebTestHost _host;
 
-        public StartupJobTests(WebTestHost host) { _host = host; }
+        public StartupTests(WebTestHost host) { _host = host; }
 
         [Fact]
         public async System.Threading.Tasks.Task Init_LogsIn_LoadsProductsLoginsAndContacts_AndServes()
