@@ -93,7 +93,7 @@ namespace ZaltaVel.Setup {
 
 		public bool Success {
 			get {
-				return ((Exception)null == _exception);
+				return _exception == null;
 			}
 		}
 
@@ -107,7 +107,7 @@ namespace ZaltaVel.Setup {
 
 		public bool Failure {
 			get {
-				return ((Exception)null != _exception);
+				return _exception != null;
 			}
 		}
 

@@ -86,7 +86,7 @@ namespace ZaltaVel.Setup
                 var folder = new DirectoryInfo(serviceFolder);
                 FileInfo[] files = folder.GetFiles();
                 // First throws if the service folder holds no file whose name contains ".exe".
-                FileInfo serviceExe = files.First((FileInfo i) => i.Name.Contains(".exe"));
+                FileInfo serviceExe = files.First(i => i.Name.Contains(".exe"));
                 install.ServiceVersion = GetVersion(serviceExe);
 
                 install.InstallUTC = serviceExe.CreationTimeUtc;
@@ -104,10 +104,10 @@ namespace ZaltaVel.Setup
                 }
                 // Every controller from the search is disposed, including the one that matched;
                 // only its name is kept.
-                services.ForEach((System.ServiceProcess.ServiceController i) => i.Dispose());
+                services.ForEach(i => i.Dispose());
 
                 // The name match ignores case.
-                FileInfo configPath = files.FirstOrDefault((FileInfo i) => i.Name.ToLower().Contains("adminconfig.xml"));
+                FileInfo configPath = files.FirstOrDefault(i => i.Name.ToLower().Contains("adminconfig.xml"));
                 if (configPath == null)
                 {
                     return;

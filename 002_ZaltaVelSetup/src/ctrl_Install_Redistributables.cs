@@ -80,7 +80,7 @@ namespace ZaltaVel.Setup
                 AppHelper.UpdateButtonState();
                 if (BtnNextEnabled)
                 {
-                    AppHelper.SetStatusText("All of the required dependencies are installed.  Press Next to continue...", null, null);
+                    AppHelper.SetStatusText("All of the required dependencies are installed.  Press Next to continue...");
                 }
             }
         }
@@ -166,7 +166,7 @@ namespace ZaltaVel.Setup
             if (e.UserState != null && e.UserState is string)
             {
                 txtStatus.AppendText((string) e.UserState  + Environment.NewLine);
-                AppHelper.SetStatusText(e.UserState.ToString(), null, null);
+                AppHelper.SetStatusText(e.UserState.ToString());
             }
         }
         /// <summary>
@@ -180,7 +180,7 @@ namespace ZaltaVel.Setup
             if (e.Error != null)
             {
                 txtStatus.AppendText(e.Error.ToString());
-                AppHelper.SetStatusText(e.Error.ToString(), null, null);
+                AppHelper.SetStatusText(e.Error.ToString());
                 AppHelper.SetErrorControl(e.Error, txtStatus.Text);
             }
 
@@ -191,7 +191,7 @@ namespace ZaltaVel.Setup
                 if (AreDependenciesInstalled())
                 {
                     status = "Install complete";
-                    AppHelper.SetStatusText("All of the required dependencies are installed.  Press Next to continue...", null, null);
+                    AppHelper.SetStatusText("All of the required dependencies are installed.  Press Next to continue...");
                 }
                 else
                 {

@@ -12,7 +12,7 @@ namespace ZaltaVel.Setup
         /// <summary>
         /// Set from SetupInfo in Init; it decides which database check Test runs.
         /// </summary>
-        DbInstallType _dbInstallType = new DbInstallType();
+        DbInstallType _dbInstallType = DbInstallType.None;
         bool _useCustomConnStr = false;
         bool _initCalled = false;
 
