@@ -72,9 +72,7 @@ namespace ZaltaVel.Setup {
 			int.TryParse(databaseMajor, out int dbMaj);
 			int.TryParse(databaseMinor, out int dbMin);
 
-			CftVersion version = new CftVersion(new Version(maj, min, dbMaj, dbMin));
-
-			return version;
+			return new CftVersion(new Version(maj, min, dbMaj, dbMin));
 		}
 
 		/// <summary>

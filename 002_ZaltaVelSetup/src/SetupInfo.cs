@@ -130,10 +130,6 @@ namespace ZaltaVel.Setup
 
       public static RegistryInstall ToRegistryInstall()
       {
-         DateTime d = DateTime.UtcNow;
-         d = d.Date;
-         string str = d.ToShortDateString();
-
          return new RegistryInstall()
          {
 

@@ -467,10 +467,10 @@ namespace ZaltaVel.Setup
             try
             {
                 string content = File.ReadAllText(file);
-                var splitColumn = "GO";
+                var batchSeparator = "GO";
                 // Splits only on separator lines that hold the uppercase "GO" alone, so the text
                 // may appear inside a statement. Lowercase "go" does not split.
-                script = Regex.Split(content, @"^\s*" + splitColumn + @"\s*$", RegexOptions.Multiline).ToList();
+                script = Regex.Split(content, @"^\s*" + batchSeparator + @"\s*$", RegexOptions.Multiline).ToList();
 
                 // These SET lines are removed from each batch before it is sent, so they never
                 // run.
@@ -493,30 +493,30 @@ namespace ZaltaVel.Setup
 
             // Batches run one at a time in file order. The first one that returns false or throws
             // stops this script and, through the callers, every later script.
-            foreach (var line in script)
+            foreach (var batch in script)
             {
                 try
                 {
 
-                    if (SqlHelper.RunBatch(SetupInfo.ConnStr, line))
+                    if (SqlHelper.RunBatch(SetupInfo.ConnStr, batch))
                     {
                         // Line breaks are removed and the text is truncated to 70 characters so
                         // each batch logs as one short line.
-                        bkworker.ReportProgress(40, "   Success: " + @line.Replace("\r\n", "").Truncate(70) + ".");
+                        bkworker.ReportProgress(40, "   Success: " + batch.Replace("\r\n", "").Truncate(70) + ".");
                         continue;
                     }
                     else
                     {
-                        bkworker.ReportProgress(90, "   ***An Error ocurred while running: " + @line.Replace("\r\n", "").Truncate(70) + ".  Setup Failed.");
+                        bkworker.ReportProgress(90, "   ***An Error ocurred while running: " + batch.Replace("\r\n", "").Truncate(70) + ".  Setup Failed.");
                         return false;
                     }
                 }
                 catch (Exception ex)
                 {
-                    bkworker.ReportProgress(90, "   ***An Error ocurred while running: " + @line.Replace("\r\n", "").Truncate(70) + " . Error: " + ex.Message + " Setup Failed.");
+                    bkworker.ReportProgress(90, "   ***An Error ocurred while running: " + batch.Replace("\r\n", "").Truncate(70) + " . Error: " + ex.Message + " Setup Failed.");
 
                     return false;
-                };
+                }
             }
 
             return true;
@@ -536,21 +536,16 @@ namespace ZaltaVel.Setup
         {
             try
             {
-                bool b = false;
-
-                int _currDbVersionInt = SqlHelper.GetDbVersion(SetupInfo.ConnStr).DatabaseVersionInt;
+                int dbVersion = SqlHelper.GetDbVersion(SetupInfo.ConnStr).DatabaseVersionInt;
 
                 var split = Path.GetFileNameWithoutExtension(fileName).Split('.');
 
                 // Version key from the file name "Major.Minor.sql": "3.12.sql" gives 3 * 10000 +
                 // 12 = 30012. A script is picked only when this is above the database's
                 // DatabaseVersionInt, so 30012 runs against 30011 but not against 30012.
-                var _curr = int.Parse(split[0]) * 10000 + int.Parse(split[1]);
+                var scriptVersion = int.Parse(split[0]) * 10000 + int.Parse(split[1]);
 
-                if (_curr > _currDbVersionInt)
-                    b = true;
-
-                return b;
+                return scriptVersion > dbVersion;
             }
             catch
             {
