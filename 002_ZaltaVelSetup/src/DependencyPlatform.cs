@@ -6,7 +6,7 @@ namespace ZaltaVel.Setup
 {
   public class DependencyPlatform
   {
-    public Platform PlatFormName;
+    public Platform Platform;
 
     public List<string> RegistryKeys;
 
@@ -49,9 +49,9 @@ namespace ZaltaVel.Setup
       }
     }
 
-    public DependencyPlatform(Platform platFormName, string fileName, string args, bool useLog, params string[] registryKeys)
+    public DependencyPlatform(Platform platform, string fileName, string args, bool useLog, params string[] registryKeys)
     {
-      PlatFormName = platFormName;
+      Platform = platform;
 
       RegistryKeys = registryKeys.ToList();
 
@@ -95,7 +95,7 @@ namespace ZaltaVel.Setup
 
     public override string ToString()
     {
-      return string.Join(", ", PlatFormName.ToString(), IsInstalled);
+      return string.Join(", ", Platform.ToString(), IsInstalled);
     }
   }
 }

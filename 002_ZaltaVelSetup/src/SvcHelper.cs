@@ -121,7 +121,7 @@ namespace ZaltaVel.Setup
             try
             {
                 
-                string result = RunCommandAsAdmin(cmd);
+                string result = RunScCommand(cmd);
                 // Line breaks are removed and the text is lowercased, so the success check does
                 // not depend on case or line layout. A failure message is reported as a single
                 // line.
@@ -173,7 +173,7 @@ namespace ZaltaVel.Setup
 
             try
             {
-                string result = RunCommandAsAdmin(cmd);
+                string result = RunScCommand(cmd);
                 result = result.Replace("\r\n", "");
 
                 if (result.ToLower().Contains("deleteservice success"))
@@ -275,7 +275,7 @@ namespace ZaltaVel.Setup
         /// Runs sc.exe with the given arguments, no shell between, and returns only its standard
         /// output. It blocks until that output is closed.
         /// </summary>
-        private static string RunCommandAsAdmin(string command)
+        private static string RunScCommand(string arguments)
         {
             
             string executeRes = "";
@@ -287,7 +287,7 @@ namespace ZaltaVel.Setup
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 startInfo.WorkingDirectory = @"C:\Windows\System32";
                 startInfo.FileName = Path.Combine(Environment.SystemDirectory, "sc.exe");
-                startInfo.Arguments = command;
+                startInfo.Arguments = arguments;
 
                 Process processTemp = new Process();
                 processTemp.StartInfo = startInfo;
@@ -399,16 +399,16 @@ namespace ZaltaVel.Setup
         /// A null controller, or one whose Status throws, maps to NonInstalled. The cast relies on
         /// CftServiceStatus sharing the numeric values of ServiceControllerStatus.
         /// </summary>
-        public static CftServiceStatus GetStatus(this ServiceController obj)
+        public static CftServiceStatus GetStatus(this ServiceController controller)
         {
-            if (obj == null)
+            if (controller == null)
             {
                 return CftServiceStatus.NonInstalled;
             }
 
             try
             {
-                return (CftServiceStatus)obj.Status;
+                return (CftServiceStatus)controller.Status;
             }
             catch
             {
@@ -420,21 +420,21 @@ namespace ZaltaVel.Setup
         /// A null controller maps to Unknown. The cast relies on ServiceTypeExtended sharing the
         /// numeric values of ServiceType.
         /// </summary>
-        public static ServiceTypeExtended ServiceType(this ServiceController obj)
+        public static ServiceTypeExtended ServiceType(this ServiceController controller)
         {
-            if (obj != null)
+            if (controller != null)
             {
-                return (ServiceTypeExtended)obj.ServiceType;
+                return (ServiceTypeExtended)controller.ServiceType;
             }
 
             return ServiceTypeExtended.Unknown;
         }
 
-        public static string ServiceName(this ServiceController obj)
+        public static string ServiceName(this ServiceController controller)
         {
-            if (obj != null)
+            if (controller != null)
             {
-                return obj.ServiceName;
+                return controller.ServiceName;
             }
 
             return string.Empty;

@@ -136,9 +136,9 @@ namespace ZaltaVel.Setup
             {
                 UnZip();
             }
-            catch (Exception eX)
+            catch (Exception ex)
             {
-                e.Result = "Unzip failed: " + eX.ToString();
+                e.Result = "Unzip failed: " + ex.ToString();
                 return;
             }
 
@@ -171,9 +171,9 @@ namespace ZaltaVel.Setup
                 // This also creates each missing destination folder.
                 basefolderHasFiles = CheckDestinationBinaries(folderNames, ref progress);
             }
-            catch (Exception eX)
+            catch (Exception ex)
             {
-                e.Result = "Check directory failed: " + eX.ToString();
+                e.Result = "Check directory failed: " + ex.ToString();
                 return;
             }
 

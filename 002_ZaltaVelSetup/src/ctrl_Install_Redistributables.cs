@@ -143,14 +143,14 @@ namespace ZaltaVel.Setup
 
                         string fileName = plat.FileName;
                         string path = Path.Combine(SetupInfo.DependencyFolder, dep.Name, fileName);
-                        bkw_Installer.ReportProgress(0, "Installing " + dep.Name + " - " + plat.PlatFormName.ToString());
+                        bkw_Installer.ReportProgress(0, "Installing " + dep.Name + " - " + plat.Platform.ToString());
 
                         // Installers run one at a time, and each must exit before the next starts.
                         // Success is judged afterwards by re-checking installation, not by the
                         // exit code. A failed Process.Start surfaces as e.Error.
-                        using (Process redistProcs = Process.Start(path, plat.Args))
+                        using (Process redistProcess = Process.Start(path, plat.Args))
                         {
-                            redistProcs.WaitForExit();
+                            redistProcess.WaitForExit();
                             plat.RanInstall = true;
                         }
                     }
