@@ -523,8 +523,8 @@ namespace ZaltaVel.Setup
         }
 
         /// <summary>
-        /// The version key of a script "Major.Minor.sql", as IsOverCurrentDbVersionMsSQL computes
-        /// it, so scripts run in version order.
+        /// The version key of a script "Major.Minor.sql": "3.12.sql" gives 3 * 10000 + 12 = 30012.
+        /// Scripts run in this order, and IsOverCurrentDbVersionMsSQL compares it.
         /// </summary>
         private static int ScriptVersion(string file)
         {
@@ -538,14 +538,9 @@ namespace ZaltaVel.Setup
             {
                 int dbVersion = SqlHelper.GetDbVersion(SetupInfo.ConnStr).DatabaseVersionInt;
 
-                var split = Path.GetFileNameWithoutExtension(fileName).Split('.');
-
-                // Version key from the file name "Major.Minor.sql": "3.12.sql" gives 3 * 10000 +
-                // 12 = 30012. A script is picked only when this is above the database's
+                // A script is picked only when its version key is above the database's
                 // DatabaseVersionInt, so 30012 runs against 30011 but not against 30012.
-                var scriptVersion = int.Parse(split[0]) * 10000 + int.Parse(split[1]);
-
-                return scriptVersion > dbVersion;
+                return ScriptVersion(fileName) > dbVersion;
             }
             catch
             {
